@@ -1,0 +1,8 @@
+/// <summary>
+/// Kinds of object that can be carried.
+/// </summary>
+public enum CarryableType
+{
+    Potato,
+    Peels,
+}
