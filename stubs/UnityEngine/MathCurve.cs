@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.AnimationCurve and UnityEngine.Keyframe (engine replacement; Hermite evaluation between keys, clamped outside).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	public class AnimationCurve
+	{
+		List<Keyframe> m_Keys = new List<Keyframe>();
+
+		public AnimationCurve() { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+		public Keyframe[] keys
+		{
+			get { return m_Keys.ToArray(); }
+			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
+		}
+
+		public int length => m_Keys.Count;
+		public Keyframe this[int index] => m_Keys[index];
+
+		/// <summary>Inserts a key in time order; returns its index, or -1 if a key already sits at that time.</summary>
+		public int AddKey(Keyframe key)
+		{
+			int i = 0;
+			while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
+			if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
+			m_Keys.Insert(i, key);
+			return i;
+		}
+
+		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+
+		public float Evaluate(float time)
+		{
+			int n = m_Keys.Count;
+			if (n == 0) return 0f;
+			if (time <= m_Keys[0].time) return m_Keys[0].value;
+			if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+			int i = 1;
+			while (m_Keys[i].time < time) i++;
+			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f || float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+			float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
+			float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
+			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * m0 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * m1;
+		}
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
+		}
+	}
+}
