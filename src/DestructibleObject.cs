@@ -103,7 +103,7 @@ public class DestructibleObject : VillagerInteraction {
 
   public override void ChangeProgressionMarker( string in_newMarker ) {
     StopLoopSound();
-    for ( var i = 0; i < villagers.Count; ++i ) {
+    for ( var i = villagers.Count - 1; i >= 0; --i ) {
       villagers[i].CancelTask();
     }
     villagers.Clear();

@@ -8,6 +8,17 @@ using System.Collections.Generic;
 public static class ListExtensions
 {
 	/// <summary>
+	/// Adds the item only when the list does not hold it yet.
+	/// </summary>
+	public static void AddUnique<T>(this List<T> in_list, T in_item)
+	{
+		if(!in_list.Contains(in_item))
+		{
+			in_list.Add(in_item);
+		}
+	}
+	
+	/// <summary>
 	/// Keeps a list sorted by IComparable order. It returns the index where the item landed.
 	/// </summary>
 	public static int AddSorted<T>(this List<T> list, T item) where T : System.IComparable<T>

@@ -13,7 +13,7 @@ public class ResearchItem : MonoBehaviour
 		research = in_research;
 		itemIcon.spriteName = research.boughtItemSpriteName;
 		// The cost icon follows the resource type currently allowed.
-		costTypeSprite.spriteName = GameManager.Instance.currentAllowedCarryable == ItemCarryManager.CarryablesAllowed.Potato ? "icon-potato" : "Price_Pelure";
+		costTypeSprite.spriteName = GameManager.Instance.currentAllowedCarryable == CarryableType.Potato ? "icon-potato" : "Price_Pelure";
 
 		// Hidden entries show question marks and a black silhouette of the icon.
 		if(research.hidden)

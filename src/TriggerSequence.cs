@@ -135,7 +135,7 @@ public class TriggerSequence : MonoBehaviour
 		// can still fire; otherwise both are hidden.
 		if (transformToFollow != null && (!activatedOnce || !activateOnlyOnce)) 
 		{
-			if (GameManager.Instance.IsProgressionDone (trimmedProgressionMarker, false))
+			if (string.IsNullOrEmpty (trimmedProgressionMarker) || GameManager.Instance.IsProgressionDone (trimmedProgressionMarker, false))
 			{
 				myTransform.position = transformToFollow.position;
 				

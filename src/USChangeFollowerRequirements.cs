@@ -34,7 +34,7 @@ public class USChangeFollowerRequirements : USEventBase
 		// one is copied in.
 		targetVillager.researchRequirements.Clear();
 		targetVillager.researchRequirements.AddRange(researchRequirements);
-		targetVillager.progressionMarkerRequirement = progressionMarkerRequirement;
+		targetVillager.ChangeProgressionMarkerRequirement(progressionMarkerRequirement);
 		targetVillager.followersRequirements = followersRequirements;
 
 

@@ -96,7 +96,7 @@ public class USMoveAgentTo : USSetCharacterRotation
 		}
 		else
 		{
-			while (villager.IsInState(VillagerState.MoveTo))
+			while (villager.IsInState(Villager.VillagerState.MoveTo))
 			{
 				yield return null;
 			}

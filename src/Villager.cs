@@ -110,6 +110,7 @@ public class Villager : Character {
         defaultStoppingDistance = agent.stoppingDistance;
 
         SetState(VillagerState.IdleSkeptic);
+        ChangeProgressionMarkerRequirement(progressionMarkerRequirement);
 
         if (basket != null)
         {
@@ -302,6 +303,10 @@ public class Villager : Character {
             return true;
         }
         if (pileCleanupRequirement != null && pileCleanupRequirement.wasteCount > 0)
+        {
+            return false;
+        }
+        if (CloseEnoughFollowers() < followersRequirements || researchRequirements.Exists(r => !GameManager.Instance.IsResearched(r)))
         {
             return false;
         }
@@ -958,7 +963,7 @@ public class Villager : Character {
             researchRequirements.Add(in_reader.ReadLine());
         }
         followersRequirements = int.Parse(in_reader.ReadLine());
-        progressionMarkerRequirement = in_reader.ReadLine();
+        ChangeProgressionMarkerRequirement(in_reader.ReadLine());
         int pileId = int.Parse(in_reader.ReadLine());
         if (pileId >= 0)
         {

@@ -50,7 +50,7 @@ public abstract class VillagerInteraction : MonoBehaviour
 		}
 	}
 
-	private void OnActivate()
+	private void OnEnable()
 	{
 		// Retrigger check if marker was changed. Also done in Start() so that this instance will work if it's been dynamically enabled
 		if( markerChanged && !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
@@ -67,7 +67,7 @@ public abstract class VillagerInteraction : MonoBehaviour
 		if( !string.IsNullOrEmpty( requiredProgressionMarker ) )
 		{
 			// StartCoroutine would fail while the object is inactive; the flag defers the wait to
-			// OnActivate.
+			// OnEnable.
 			if( gameObject.activeInHierarchy )
 			{
 				if( !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
