@@ -1,0 +1,177 @@
+// Moving the innovator (hold and scripted), tapping world objects, the follow camera and its volumes.
+using UnityEngine;
+using Player;
+using Xunit;
+
+public class MoveCameraTests : GameTest
+{
+	/// <summary>Records what the tap routing delivers to the object it sits on.</summary>
+	public class TapProbe : MonoBehaviour
+	{
+		public int presses, taps;
+		void OnPressedClickTouch() { presses++; }
+		void OnColliderTap() { taps++; }
+	}
+
+	static FollowCamera Cam { get { return Levels.MainCamera.GetComponent<FollowCamera>(); } }
+	static PlayerMovement Mover { get { return Levels.Innovator.GetComponent<PlayerMovement>(); } }
+	static Vector3 Pos { get { return Levels.Innovator.transform.position; } }
+	static float Speed { get { return Levels.Innovator.GetComponentInChildren<Animator>().GetFloat("Speed"); } }
+
+	static CameraPreset Preset(string in_name, float in_ortho, float in_duration = 1f)
+	{
+		return new CameraPreset { presetName = in_name, followPlayer = true, relativeCameraPos = new Vector3(0f, 10f, -10f), orthoCameraDistance = in_ortho, transitionToDuration = in_duration };
+	}
+
+	static void Near(Vector3 in_expected, Vector3 in_actual, float in_tolerance = 0.01f)
+	{
+		Assert.True(Vector3.Distance(in_expected, in_actual) <= in_tolerance, "expected " + in_expected + " got " + in_actual);
+	}
+
+	/// <summary>A trigger box in the main level, as a scene volume would be.</summary>
+	static GameObject Volume(string in_name, Transform in_parent, Vector3 in_pos)
+	{
+		GameObject go = Levels.Child(in_name, in_parent, in_pos);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(2f, 2f, 2f);
+		box.isTrigger = true;
+		return go;
+	}
+
+	[Fact]
+	public void HoldingWalksTowardThePointThenSlidesAndTheFirstMoveSwitchesCameraAndSaves()
+	{
+		Levels.ExtendMain = root =>
+		{
+			Cam.cameraPresets.Add(Preset("Wide", 12f));
+			Levels.Innovator.cameraPresetOnFirstMove = "Wide";
+			Levels.Innovator.GetComponent<PlayerMovement>().locomotionSpeed = 3f;
+		};
+		StartToGame();
+		Assert.False(SaveGameManager.HasValidSavegame(SaveGameManager.savegameName));
+
+		Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(10f, 0f, 0f)));
+		Input.SetMouseButton(0, true);
+		Program.Frames(30);
+		Near(new Vector3(3f, 0f, 0f), Pos, 0.15f);
+		Assert.True(Levels.Innovator.transform.forward.x > 0.99f);
+		Assert.Equal(1f, Speed);
+		Assert.Equal("Wide", Cam.currentPreset.presetName);
+		Assert.True(SaveGameManager.HasValidSavegame(SaveGameManager.savegameName));
+
+		Input.SetMouseButton(0, false);
+		Wait(0.5f);
+		Assert.Equal(0f, Speed);
+		float slid = Pos.x - 3f;
+		Assert.InRange(slid, 0.03f, 0.08f);
+		Wait(0.5f);
+		Assert.Equal(3f + slid, Pos.x, 3);
+
+		// Only the first move changes the preset.
+		Cam.SetCameraPreset("Default");
+		Program.Command("hold 0 10 0.5");
+		Assert.Equal("Default", Cam.currentPreset.presetName);
+		Assert.True(Pos.z > 1f);
+	}
+
+	[Fact]
+	public void HoldingDoesNothingWhileAPanelIsOpenOrMovementIsBarred()
+	{
+		StartToGame();
+		Program.Command("press GameOptionsButton");
+		Assert.NotNull(MainMenuManager.instance.currentPopupPanel);
+		Program.Command("hold 10 0 0.5");
+		Near(Vector3.zero, Pos);
+		Program.Command("press CloseButton");
+		Assert.Null(MainMenuManager.instance.currentPopupPanel);
+
+		Mover.SetMovementAllowed(false);
+		Program.Command("hold 10 0 0.5");
+		Near(Vector3.zero, Pos);
+		Mover.SetMovementAllowed(true);
+		Program.Command("hold 10 0 0.5");
+		Assert.True(Pos.x > 2f);
+	}
+
+	[Fact]
+	public void ScriptedMovesEndOnArrivalAndTeleportAndRotateStopThem()
+	{
+		StartToGame();
+		Innovator inn = Levels.Innovator;
+		inn.MoveTo(new Vector3(0f, 0f, 6f));
+		Wait(0.5f);
+		Assert.True(inn.IsDoingMoveTo());
+		Assert.Equal(5.5f, Speed, 1);
+		Wait(1f);
+		Assert.False(inn.IsDoingMoveTo());
+		Near(new Vector3(0f, 0f, 6f), Pos);
+
+		Mover.navAgent.stoppingDistance = 2f;
+		inn.MoveTo(new Vector3(0f, 0f, 0f));
+		Wait(1.5f);
+		Assert.False(inn.IsDoingMoveTo());
+		Assert.InRange(Pos.z, 1.8f, 2f);
+
+		inn.MoveTo(new Vector3(10f, 0f, 2f));
+		Wait(0.2f);
+		inn.Teleport(new Vector3(-5f, 0f, 0f), true);
+		Wait(0.5f);
+		Assert.False(inn.IsDoingMoveTo());
+		Near(new Vector3(-5f, 0f, 0f), Pos);
+
+		inn.MoveTo(new Vector3(-5f, 0f, 8f));
+		Wait(0.2f);
+		Vector3 stoppedAt = Pos;
+		inn.RotateTo(Vector3.left);
+		Wait(0.5f);
+		Near(stoppedAt, Pos);
+		Near(Vector3.left, inn.transform.forward);
+		Assert.False(inn.IsDoingMoveTo());
+	}
+
+	[Fact]
+	public void ShortTapsReachTheTappedObjectUnlessAPanelOrAFullscreenClickTakesThem()
+	{
+		TapProbe probe = null;
+		Levels.ExtendMain = root =>
+		{
+			GameObject sign = Levels.Child("Sign", root.transform, new Vector3(4f, 0f, 4f));
+			probe = sign.AddComponent<TapProbe>();
+			sign.AddComponent<ColliderTap>().target = sign;
+			Levels.Child<BoxCollider>("Board", sign.transform).gameObject.AddComponent<ForwardMouseMessages>().targetObject = sign;
+		};
+		StartToGame();
+		Program.Command("tap 4 4");
+		Assert.Equal(1, probe.presses);
+		Assert.Equal(1, probe.taps);
+		Program.Command("hold 4 4 0.5");
+		Assert.Equal(2, probe.presses);
+		Assert.Equal(1, probe.taps);
+
+		Program.Command("press GameOptionsButton");
+		Program.Command("tap 4 4");
+		Assert.Equal(3, probe.presses);
+		Assert.Equal(1, probe.taps);
+		Program.Command("press CloseButton");
+
+		GamePanel panel = MainMenuManager.instance.GetPanel<GamePanel>();
+		int clicks = 0;
+		GamePanel.OnFullscreenClick listener = () => clicks++;
+		panel.ActivateFullscreenClick(true, listener);
+		Program.Command("tap 4 4");
+		Assert.Equal(3, probe.presses);
+		Program.Command("press FullscreenInput");
+		Assert.Equal(1, clicks);
+		panel.ActivateFullscreenClick(false, listener);
+
+		MainMenuManager.instance.ShowPanel<ResearchPanel>();
+		Wait(0.5f);
+		Program.Command("tap 4 4");
+		Assert.Equal(3, probe.presses);
+		Program.Command("press CloseButton");
+		Wait(0.5f);
+		Program.Command("tap 4 4");
+		Assert.Equal(4, probe.presses);
+		Assert.Equal(2, probe.taps);
+	}
+}
