@@ -174,4 +174,103 @@ public class MoveCameraTests : GameTest
 		Assert.Equal(4, probe.presses);
 		Assert.Equal(2, probe.taps);
 	}
+
+	[Fact]
+	public void PresetsBlendWithTheirCurveThenFollowWithSmoothing()
+	{
+		Levels.ExtendMain = root => Cam.cameraPresets.Add(Preset("Wide", 12f));
+		StartToGame();
+		Transform cam = Levels.MainCamera.transform;
+		Near(new Vector3(0f, 17f, -11f), cam.position);
+		Cam.SetCameraPreset("Wide");
+		Program.Frames(9);
+		Assert.True(Cam.IsInTransition());
+		float f = Cam.currentPreset.transitionCurve.Evaluate(0.3f);
+		Assert.Equal(Mathf.Lerp(8f, 12f, f), Levels.MainCamera.orthographicSize, 3);
+		Near(Vector3.Lerp(new Vector3(0f, 17f, -11f), new Vector3(0f, 10f, -10f), f), cam.position);
+		Program.Frames(22);
+		Assert.False(Cam.IsInTransition());
+		Assert.Equal(12f, Levels.MainCamera.orthographicSize);
+		Near(new Vector3(0f, 10f, -10f), cam.position);
+		Near(new Vector3(0f, -1f, 1f).normalized, cam.forward);
+
+		// Follow: the camera closes positionSmoothing * dt of the gap each frame.
+		Cam.currentPreset.usePositionSmoothing = true;
+		Levels.Innovator.Teleport(new Vector3(3f, 0f, 0f));
+		Program.Frames(1);
+		Assert.Equal(0.5f, cam.position.x, 2);
+		Wait(2f);
+		Near(new Vector3(3f, 10f, -10f), cam.position);
+
+		Cam.SetCameraPreset(0);
+		Program.Frames(3);
+		Assert.True(Cam.IsInTransition());
+		Cam.ForceCompleteTransition();
+		Assert.False(Cam.IsInTransition());
+		Near(new Vector3(3f, 17f, -11f), cam.position);
+	}
+
+	[Fact]
+	public void PresetsAreChosenByNameIndexOrObjectAndLookAtATargetOrHoldAWorldPose()
+	{
+		Levels.ExtendMain = root => Cam.cameraPresets.Add(Preset("Wide", 12f));
+		StartToGame();
+		FollowCamera follow = Cam;
+		Transform cam = Levels.MainCamera.transform;
+		CameraPreset start = follow.currentPreset, wide = follow.cameraPresets[1];
+		follow.SetCameraPreset("Nowhere");
+		follow.SetCameraPreset(2);
+		Assert.Same(start, follow.currentPreset);
+		follow.SetDefaultPreset("Wide");
+		Assert.Same(wide, follow.currentPreset);
+
+		Transform tower = Levels.Child("Tower", null, new Vector3(5f, 0f, 5f)).transform;
+		CameraPreset lookAt = new CameraPreset { useLookAtTarget = true, lookAtTarget = tower, relativeCameraPos = new Vector3(0f, 5f, -5f), transitionToDuration = 0f };
+		follow.SetCameraPreset(lookAt);
+		Program.Frames(1);
+		Near(new Vector3(5f, 5f, 0f), cam.position);
+		Near(new Vector3(0f, -5f, 5f).normalized, cam.forward);
+
+		// A new default waits while another preset is in use; reverting goes to it.
+		follow.SetDefaultPreset("Default");
+		Assert.Same(lookAt, follow.currentPreset);
+		follow.RevertToDefaultPreset();
+		Assert.Same(start, follow.currentPreset);
+
+		follow.SetCameraPreset(new CameraPreset { useWorldLocationAndRotation = true, worldLocation = new Vector3(1f, 2f, 3f), worldRotation = new Vector3(30f, 45f, 0f), transitionToDuration = 0f });
+		Program.Frames(1);
+		Near(new Vector3(1f, 2f, 3f), cam.position);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(30f, 45f, 0f), cam.rotation) < 0.1f);
+	}
+
+	[Fact]
+	public void VolumesSetTheZoneDefaultOrACustomPresetOnceTheirMarkerIsDone()
+	{
+		CameraVolume custom = null;
+		Levels.ExtendMain = root =>
+		{
+			Cam.cameraPresets.Add(Preset("Wide", 12f));
+			CameraVolume zone = Volume("Zone", root.transform, new Vector3(6f, 0f, 0f)).AddComponent<CameraVolume>();
+			zone.zoneDefaultPreset = "Wide";
+			custom = Volume("Lookout", root.transform, new Vector3(-6f, 0f, 0f)).AddComponent<CameraVolume>();
+			custom.cameraVolumeType = CameraVolume.CameraVolumeMode.UseCustomPreset;
+			custom.customPreset = Preset("Close", 5f);
+			custom.progressionMarkerNeeded = "Gate_Opened";
+		};
+		StartToGame();
+		FollowCamera follow = Cam;
+		Program.Command("hold 10 0 1.1");
+		Assert.Equal("Wide", follow.currentDefaultPreset.presetName);
+		Assert.Equal("Wide", follow.currentPreset.presetName);
+		Program.Command("hold -10 0 2.2");
+		Assert.InRange(Pos.x, -7f, -5f);
+		Assert.Equal("Wide", follow.currentPreset.presetName);
+
+		Program.Command("hold 10 0 1");
+		Levels.Game.MarkProgressionDone("Gate_Opened");
+		Program.Command("hold -10 0 1");
+		Assert.Same(custom.customPreset, follow.currentPreset);
+		Program.Command("hold 10 0 1");
+		Assert.Equal("Wide", follow.currentPreset.presetName);
+	}
 }
