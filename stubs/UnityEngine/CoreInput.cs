@@ -33,6 +33,7 @@ namespace UnityEngine
 		static Touch[] s_Touches = new Touch[0];
 		static Vector3 s_MousePosition;
 		static Vector2 s_Scroll;
+		static string[] s_Joysticks = new string[0];
 
 		static readonly Dictionary<string, KeyCode[]> s_Buttons = new Dictionary<string, KeyCode[]>
 		{
@@ -50,6 +51,7 @@ namespace UnityEngine
 		public static void SetMousePosition(Vector3 screenPos) { s_MousePosition = screenPos; }
 		public static void SetTouches(params Touch[] touches) { s_Touches = touches != null ? (Touch[])touches.Clone() : new Touch[0]; }
 		public static void SetMouseScrollDelta(Vector2 d) { s_Scroll = d; }
+		public static void SetJoystickNames(params string[] names) { s_Joysticks = (string[])names.Clone(); }
 
 		// Down/Up: true during the first frame after the held state changed.
 		internal static void BeginFrame()
@@ -67,6 +69,7 @@ namespace UnityEngine
 			s_Touches = new Touch[0];
 			s_MousePosition = Vector3.zero;
 			s_Scroll = Vector2.zero;
+			s_Joysticks = new string[0];
 		}
 
 		// ---- Unity getters
@@ -107,7 +110,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static string[] GetJoystickNames() { return new string[0]; }
+		public static string[] GetJoystickNames() { return (string[])s_Joysticks.Clone(); }
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static Vector2 mouseScrollDelta { get { return s_Scroll; } }
