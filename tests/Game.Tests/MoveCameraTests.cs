@@ -96,7 +96,21 @@ public class MoveCameraTests : GameTest
 	[Fact]
 	public void ScriptedMovesEndOnArrivalAndTeleportAndRotateStopThem()
 	{
+		Villager baker = null;
+		Levels.ExtendMain = root => { baker = World.Villager("Baker", new Vector3(-4f, 0f, 4f)); baker.alwaysSkeptic = true; };
 		StartToGame();
+		baker.MoveTo(new Vector3(-4f, 0f, 8f));
+		Wait(0.5f);
+		Assert.True(baker.IsDoingMoveTo());
+		Wait(1f);
+		Assert.False(baker.IsDoingMoveTo());
+		Assert.InRange(baker.transform.position.z, 7.7f, 8f);
+		baker.Teleport(new Vector3(-8f, 0f, 0f));
+		baker.RotateTo(Vector3.right);
+		Wait(0.5f);
+		Near(new Vector3(-8f, 0f, 0f), baker.transform.position);
+		Near(Vector3.right, baker.transform.forward);
+
 		Innovator inn = Levels.Innovator;
 		inn.MoveTo(new Vector3(0f, 0f, 6f));
 		Wait(0.5f);

@@ -122,14 +122,21 @@ public class SpeechPanelTests : GameTest
 	[Fact]
 	public void CountersSlideWithTheCountsAndTheWasteLabelFollowsTheCarryable()
 	{
+		Levels.ExtendMain = root => World.Villager("Baker", new Vector3(-4f, 0f, 4f)).progressionMarkerRequirement = "Met_Mayor";
 		StartToGame();
 		GamePanel panel = Panel;
 		Assert.Equal("0", Text("FollowersCounterLabel"));
+		Assert.Equal(0f, panel.followersTweenParent.tweenFactor);
+		Levels.Game.MarkProgressionDone("Met_Mayor");
+		Wait(0.5f);
+		Assert.Equal("1", Text("FollowersCounterLabel"));
+		Assert.Equal(1f, panel.followersTweenParent.tweenFactor);
+		Assert.Equal(1f, panel.upDownTweenParent.tweenFactor);
+
 		Levels.Innovator.GivePotatoes(5);
 		Wait(0.5f);
 		Assert.Equal("5", Text("WasteCounterLabel"));
 		Assert.Equal(1f, panel.wasteTweenParent.tweenFactor);
-		Assert.Equal(0f, panel.followersTweenParent.tweenFactor);
 		Assert.Equal("Potatoes", panel.wasteTypeLabel.text);
 
 		Levels.Game.SetCurrentAllowedCarryable(CarryableType.Peels);
