@@ -294,6 +294,7 @@ namespace Player
 		{
 			TweenPosition tween = Tween<TweenPosition>(Child(name, parent), 0.3f);
 			tween.from = new Vector3(-200f, 0f, 0f);
+			tween.transform.localPosition = tween.from; // hidden until there is something to count
 			UpdateLabelWithValue value = Child<UpdateLabelWithValue>(name + "Value", tween.transform);
 			value.valueType = type;
 			value.label = Label(name + "Label", value.transform, "0");

@@ -59,13 +59,15 @@ public class MoveCameraTests : GameTest
 		Assert.Equal("Wide", Cam.currentPreset.presetName);
 		Assert.True(SaveGameManager.HasValidSavegame(SaveGameManager.savegameName));
 
+		// After release it slides at a tenth of its speed for stoppingTime (0.2 s), then stops.
+		float heldX = Pos.x;
 		Input.SetMouseButton(0, false);
 		Wait(0.5f);
 		Assert.Equal(0f, Speed);
-		float slid = Pos.x - 3f;
-		Assert.InRange(slid, 0.03f, 0.08f);
+		Assert.InRange(Pos.x - heldX, 0.05f, 0.07f);
+		heldX = Pos.x;
 		Wait(0.5f);
-		Assert.Equal(3f + slid, Pos.x, 3);
+		Assert.Equal(heldX, Pos.x);
 
 		// Only the first move changes the preset.
 		Cam.SetCameraPreset("Default");

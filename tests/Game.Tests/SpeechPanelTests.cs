@@ -126,11 +126,11 @@ public class SpeechPanelTests : GameTest
 		StartToGame();
 		GamePanel panel = Panel;
 		Assert.Equal("0", Text("FollowersCounterLabel"));
-		Assert.Equal(0f, panel.followersTweenParent.tweenFactor);
+		Near(new Vector3(-200f, 0f, 0f), panel.followersTweenParent.transform.localPosition);
 		Levels.Game.MarkProgressionDone("Met_Mayor");
 		Wait(0.5f);
 		Assert.Equal("1", Text("FollowersCounterLabel"));
-		Assert.Equal(1f, panel.followersTweenParent.tweenFactor);
+		Near(Vector3.zero, panel.followersTweenParent.transform.localPosition);
 		Assert.Equal(1f, panel.upDownTweenParent.tweenFactor);
 
 		Levels.Innovator.GivePotatoes(5);
