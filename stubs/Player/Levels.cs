@@ -130,7 +130,12 @@ namespace Player
 
 			// The About chain (menu: from Privodor on; credits: from Chips on, ending with CreditsPanel).
 			var labelPrefabs = new GameObject[7];
-			for (int i = 0; i < 7; ++i) labelPrefabs[i] = Prefab(Child<UILabel>("CreditsLine" + i, null).gameObject);
+			for (int i = 0; i < 7; ++i)
+			{
+				UILabel line = Child<UILabel>("CreditsLine" + i, null);
+				line.pivot = UIWidget.Pivot.Top;
+				labelPrefabs[i] = Prefab(line.gameObject);
+			}
 			var chain = new List<AboutPanel>
 			{
 				Panel<AboutPanelPrivodor>("AboutPanelPrivodor"), Panel<AboutPanelChips>("AboutPanelChips"),
@@ -217,7 +222,9 @@ namespace Player
 			T panel = Panel<T>(name);
 			panel.textToLoad = Resources.Load(textResource) as TextAsset;
 			UIScrollView view = Child<UIScrollView>("ScrollView", panel.transform);
-			view.gameObject.AddComponent<UIPanel>();
+			UIPanel clip = view.gameObject.AddComponent<UIPanel>();
+			clip.clipping = UIPanel.Clipping.SoftClip;
+			clip.baseClipRegion = new Vector4(0f, -25f, 400f, 50f); // a window about three lines high, from the text's top down
 			panel.textRoot = Child("TextRoot", view.transform);
 			GameObject drag = Child("DragArea", panel.transform);
 			drag.AddComponent<UISprite>();
@@ -226,6 +233,7 @@ namespace Player
 			panel.biosHeader = lines[0]; panel.biosName = lines[1]; panel.biosTitle = lines[2]; panel.biosBody = lines[3];
 			panel.creditsHeader = lines[4]; panel.creditsTitle = lines[5]; panel.creditsName = lines[6];
 			panel.scrollingSpeed = AnimationCurve.Linear(0f, 0f, 1f, 100f);
+			panel.biosTitleOffset = panel.creditsTitleOffset = 4; // titles stand a little apart
 			Button("WebpageButton", panel.transform, panel.OnWebpageButton);
 			return panel;
 		}
