@@ -1,5 +1,4 @@
 // Save and load: the whole world as one PlayerPrefs blob, written on the first move and read back by play.
-using System.Linq;
 using UnityEngine;
 using JaltaVan;
 using Player;
@@ -68,10 +67,15 @@ public class SaveTests : GameTest
 		storage.indicatorVisualsParent = Child("Indicator", storage.transform);
 		storage.trashPileParent = Child("Trash", storage.transform);
 
-		villager = LocalVillager<Villager>(root, 8, "Mayor", new Vector3(0f, 0f, 12f));
+		villager = World.Villager("Mayor", new Vector3(0f, 0f, 12f));
+		villager.GetComponent<SavegameUniqueId>().uniqueId = 8; // the same id in every build
 		villager.alwaysSkeptic = true;
-		monster = LocalVillager<Monster>(root, 9, "Monster", new Vector3(0f, 0f, 20f));
+		monster = Saved<Monster>("Monster", root, 9, new Vector3(0f, 0f, 20f));
+		monster.villagerName = "Monster";
+		monster.progressionMarkerRequirement = "";
 		monster.alwaysSkeptic = true;
+		monster.gameObject.AddComponent<NavMeshAgent>();
+		monster.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		Anim(monster.gameObject, "MonsterIdle", "MonsterFall", "FallDown");
 		Child<BlendShapeCycler>("Fat", monster.transform).autoTransition = false;
 		Child<SkinnedMeshRenderer>("Body", monster.transform.Find("Fat"));
@@ -104,25 +108,9 @@ public class SaveTests : GameTest
 		trigger.sequenceToPlay = story;
 	}
 
-	// TEMP until World.Villager reaches main.
-	static T LocalVillager<T>(Transform root, int id, string name, Vector3 pos) where T : Villager
-	{
-		T v = Saved<T>(name, root, id, pos);
-		v.tag = "Villager";
-		v.villagerName = name;
-		v.progressionMarkerRequirement = "";
-		v.textOnFollowInnovator = "";
-		v.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		v.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-		v.gameObject.AddComponent<NavMeshAgent>().speed = 4f;
-		v.gameObject.AddComponent<HashIDs>();
-		if (typeof(T) == typeof(Villager)) Anim(v.gameObject, "Idle");
-		return v;
-	}
+	Vector3 savedAt; // the innovator's position when the first move saved
 
 	/// <summary>Plays a fresh game, changes every saved kind from its start, and saves with the first move.</summary>
-	Vector3 savedAt;
-
 	void PlayChangeAndSave()
 	{
 		ExtendMain = Build;
@@ -233,7 +221,8 @@ public class SaveTests : GameTest
 	{
 		PlayChangeAndSave();
 		string blob = PlayerPrefs.GetString(SaveGameManager.savegameName);
-		PlayerPrefs.SetString(SaveGameManager.savegameName, blob.Replace("Villagers_Start\n8\n", "Villagers_Start\n99\n"));
+		string n = System.Environment.NewLine;
+		PlayerPrefs.SetString(SaveGameManager.savegameName, blob.Replace("Villagers_Start" + n + "8" + n, "Villagers_Start" + n + "99" + n));
 		RestartAndPlay();
 
 		Assert.Contains("[Error] No villager found for ID : 99", Engine.Log);
