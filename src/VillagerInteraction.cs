@@ -92,9 +92,8 @@ public abstract class VillagerInteraction : MonoBehaviour
 		markerChanged = false;
 		isWaitingForProgressionMarker = true;
 		SetSpotsActive(false, true);
-		string trimmedProgressionMarker = requiredProgressionMarker.Trim();
-		// The trimmed copy is taken once, so later marker changes do not affect a running wait.
-		while( !string.IsNullOrEmpty( trimmedProgressionMarker ) && !GameManager.Instance.IsProgressionDone( trimmedProgressionMarker, false ) )
+		// The marker is read each frame, so a wait still running after ChangeProgressionMarker waits for the new one.
+		while( !string.IsNullOrEmpty( requiredProgressionMarker.Trim() ) && !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
 		{
 			yield return null;
 		}
