@@ -34,6 +34,14 @@ public class LiveBridge : VillagerInteraction
     }
 
     /// <summary>
+    /// Villagers take spots from index 0 (the base keeps index 0 for the innovator, who never joins a bridge).
+    /// </summary>
+    public override Vector3 GetDestination( Villager in_villager ) {
+        int index = villagers.IndexOf( in_villager );
+        return index >= 0 ? GetDestinationForIndex( index ) : in_villager.transform.position;
+    }
+
+    /// <summary>
     /// Villagers leave the bridge before the progression marker changes.
     /// </summary>
     public override void ChangeProgressionMarker( string in_newMarker ) {
