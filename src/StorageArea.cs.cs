@@ -145,11 +145,12 @@ public class StorageArea : MonoBehaviour
 					if (villager.carriedWonder.trashCount > 0)
 					{
 						// The carry is cancelled before the wonder is destroyed so the villager is
-						// released first.
-						villager.carriedWonder.CancelCarry ();
+						// released first; that clears villager.carriedWonder, hence the local.
+						Wonder wonder = villager.carriedWonder;
+						wonder.CancelCarry ();
 						
-						AddWaste (villager.carriedWonder.trashCount);
-						Destroy (villager.carriedWonder.gameObject);
+						AddWaste (wonder.trashCount);
+						Destroy (wonder.gameObject);
 						villager.carriedWonder = null;
 					}
 				}
