@@ -100,6 +100,8 @@ public class InteractionTests : GameTest
 		Tap(wonder);
 		Vector3 dropped = wonder.transform.position;
 		Assert.Equal(0f, wonder.objectToOffset.transform.localPosition.y);
+		Assert.Contains("Drop_Object", Sounds());
+		Assert.All(Spots(wonder), s => Assert.True(s.activeSelf));
 		Assert.Equal(2, Followers);
 		Wait(0.5f);
 		Assert.Equal(dropped, wonder.transform.position);
