@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using JaltaVan;
 using Player;
 using Xunit;
 
@@ -13,7 +14,7 @@ public class ShopTests : GameTest
 	}
 
 	/// <summary>The research centre (a trigger with a ColliderTap) at (0,0,8), the Monster camera preset and the research list.</summary>
-	static void Shop(params Research[] research)
+	static void Shop(System.Action<GameObject> more, params Research[] research)
 	{
 		Levels.ExtendMain = root =>
 		{
@@ -25,6 +26,7 @@ public class ShopTests : GameTest
 			rc.AddComponent<ColliderTap>().target = rc;
 			Levels.MainCamera.GetComponent<FollowCamera>().cameraPresets.Add(new CameraPreset { presetName = "Monster", relativeCameraPos = new Vector3(0f, 10f, -10f) });
 			Levels.Game.research = new List<Research>(research);
+			if (more != null) more(root);
 		};
 	}
 
@@ -45,7 +47,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void ShopListsTheResearchOfTheCurrentTypeAndClosesByButtonOrEscape()
 	{
-		Shop(R("Running", "Research_Running", 3), R("Secret", "", 5, hidden: true), R("Basket", "Research_Basket", 4, researched: true),
+		Shop(null, R("Running", "Research_Running", 3), R("Secret", "", 5, hidden: true), R("Basket", "Research_Basket", 4, researched: true),
 			R("CheatAll", "Research_Running", 0), R("Later", "Research_Basket", 9, type: Research.ResearchType.PostCrisis));
 		StartToGame();
 		Program.Command("hold 0 8 1.3");
@@ -83,5 +85,33 @@ public class ShopTests : GameTest
 		Assert.Equal(3, Items.Length);
 		Program.Command("key Escape");
 		Assert.Null(MainMenuManager.instance.currentPanel);
+	}
+
+	[Fact]
+	public void HiddenResearchIsRevealedByTriggerAndSequenceAndTheResearchTypeSwitchesTheList()
+	{
+		USSequencer sequence = null;
+		Shop(root =>
+		{
+			GameObject trigger = Levels.Child("UnlockTrigger", root.transform, new Vector3(0f, 0f, 4f));
+			trigger.AddComponent<BoxCollider>().isTrigger = true;
+			trigger.AddComponent<UnlockResearchTrigger>().unlockedResearch = "Running ";
+			sequence = Levels.Child<USSequencer>("UnlockSequence", root.transform);
+			sequence.gameObject.AddComponent<SavegameUniqueId>().uniqueId = 1301;
+			Levels.Event<USUnlockMonsterItem>(sequence.transform, 0.1f).monsterItem = "Basket";
+			Levels.Event<USSetResearchType>(sequence.transform, 0.2f).researchType = Research.ResearchType.PostCrisis;
+		}, R("Running", "Research_Running", 3, hidden: true), R("Basket", "Research_Basket", 4, hidden: true),
+			R("Later", "Research_Basket", 9, hidden: true, type: Research.ResearchType.PostCrisis));
+		StartToGame();
+		Program.Command("hold 0 8 1.3");
+		Assert.False(Levels.Game.GetResearch("Running").hidden);
+		Assert.True(Levels.Game.GetResearch("Basket").hidden);
+		sequence.Play();
+		Wait(0.15f);
+		Assert.False(Levels.Game.GetResearch("Basket").hidden);
+		Assert.True(Levels.Game.GetResearch("Later").hidden);
+		Wait(0.2f);
+		Program.Command("tap 0 8");
+		Assert.Equal(new[] { "???" }, Items.Select(i => i.nameLabel.text));
 	}
 }
