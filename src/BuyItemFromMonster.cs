@@ -208,10 +208,8 @@ public class BuyItemFromMonster : MonoBehaviour
 		in_buyer.ChangeEmotion("Normal");
 		buyerAnimator.SetTrigger("ReturnToIdle");
 
-		if(in_buyer == GameManager.Instance.innovator)
-		{
-			GameManager.Instance.playerMovement.SetMovementAllowed(true);
-		}
+		// Movement was locked above for any buyer, so it is given back for any buyer.
+		GameManager.Instance.playerMovement.SetMovementAllowed(true);
 
 		if(in_buyer == GameManager.Instance.innovator)
 		{
