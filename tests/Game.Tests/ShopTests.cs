@@ -232,6 +232,7 @@ public class ShopTests : GameTest
 			sequence = World.Sequence("UnlockSequence");
 			Levels.Event<USUnlockMonsterItem>(sequence.transform, 0.1f).monsterItem = "Basket";
 			Levels.Event<USSetResearchType>(sequence.transform, 0.2f).researchType = Research.ResearchType.PostCrisis;
+			Levels.Event<USSetAllowedCarryableType>(sequence.transform, 0.2f).carryableType = CarryableType.Peels;
 		}, R("Running", "Research_Running", 3, hidden: true), R("Basket", "Research_Basket", 4, hidden: true), R("Ladder", "", 4, hidden: true),
 			R("Later", "Research_Basket", 9, hidden: true, type: Research.ResearchType.PostCrisis));
 		StartToGame();
@@ -246,5 +247,7 @@ public class ShopTests : GameTest
 		Wait(0.2f);
 		Program.Command("tap 0 9");
 		Assert.Equal(new[] { "???" }, Items.Select(i => i.nameLabel.text));
+		// The cost icon follows the allowed carryable, now peels.
+		Assert.Equal("Price_Pelure", Items[0].costTypeSprite.spriteName);
 	}
 }
