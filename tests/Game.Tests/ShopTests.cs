@@ -46,7 +46,7 @@ public class ShopTests : GameTest
 			box.isTrigger = true;
 			box.size = new Vector3(4f, 2f, 6f);
 			centre.AddComponent<ResearchCenter>();
-			centre.AddComponent<ColliderTap>().target = centre;
+			monster.gameObject.AddComponent<ColliderTap>().target = centre; // taps on the centre reach the monster's rigidbody
 			Levels.MainCamera.GetComponent<FollowCamera>().cameraPresets.Add(new CameraPreset { presetName = "Monster", relativeCameraPos = new Vector3(0f, 10f, -10f) });
 			Levels.Game.research = new List<Research>(research);
 			if (more != null) more(root);
