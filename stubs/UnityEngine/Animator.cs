@@ -37,23 +37,17 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string m_Name;
-		internal float m_Time, m_Length;
 
 		public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
 		public int nameHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
-		public int shortNameHash { get { return Animator.StringToHash(m_Name); } }
-		public float length { get { return m_Length; } }
-		public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
 	}
 
 	public sealed class Animator : Behaviour
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public bool applyRootMotion;
-		public float speed = 1f;
 
 		[NonSerialized] Dictionary<int, float> m_Floats;
-		[NonSerialized] Dictionary<int, bool> m_Bools;
 		[NonSerialized] HashSet<int> m_Triggers;
 		[NonSerialized] RuntimeAnimatorController m_Playing;
 		[NonSerialized] RuntimeAnimatorController.State m_State;
@@ -61,7 +55,6 @@ namespace UnityEngine
 		[NonSerialized] bool m_EntryPending;
 
 		Dictionary<int, float> Floats { get { return m_Floats ?? (m_Floats = new Dictionary<int, float>()); } }
-		Dictionary<int, bool> Bools { get { return m_Bools ?? (m_Bools = new Dictionary<int, bool>()); } }
 		HashSet<int> Triggers { get { return m_Triggers ?? (m_Triggers = new HashSet<int>()); } }
 
 		// FNV-1a over the UTF-16 code units: stable across runs.
@@ -74,7 +67,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { Floats[id] = value; }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
 		public void SetFloat(int id, float value, float dampTime, float deltaTime)
 		{
 			float cur = GetFloat(id);
@@ -82,8 +74,6 @@ namespace UnityEngine
 		}
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public float GetFloat(int id) { float v; return Floats.TryGetValue(id, out v) ? v : 0f; }
-		public void SetBool(string name, bool value) { Bools[StringToHash(name)] = value; }
-		public bool GetBool(string name) { bool v; return Bools.TryGetValue(StringToHash(name), out v) && v; }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { Triggers.Add(id); }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
@@ -92,7 +82,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Sync();
-			return new AnimatorStateInfo { m_Name = m_State != null ? m_State.name : "Idle", m_Time = m_Time, m_Length = m_State != null ? m_State.length : 0f };
+			return new AnimatorStateInfo { m_Name = m_State != null ? m_State.name : "Idle" };
 		}
 
 		// Transitions are instant.
@@ -132,7 +122,7 @@ namespace UnityEngine
 		void Tick(float dt)
 		{
 			Sync();
-			if (m_State == null) { m_Time += dt * speed; return; }
+			if (m_State == null) return;
 			RuntimeAnimatorController c = m_Playing;
 			if (m_EntryPending) { m_EntryPending = false; Enter(m_State); }
 			foreach (RuntimeAnimatorController.Transition t in c.transitions)
@@ -144,7 +134,7 @@ namespace UnityEngine
 				Enter(c.Find(t.to));
 				break;
 			}
-			float advance = dt * speed;
+			float advance = dt;
 			for (int guard = 0; guard < 16 && m_State != null; guard++)
 			{
 				RuntimeAnimatorController.State s = m_State;

@@ -18,8 +18,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -37,7 +35,7 @@ namespace UnityEngine
 
 	public static class Engine
 	{
-		sealed class Level { public int index; public string name; public Action build; }
+		sealed class Level { public Action build; }
 		sealed class Load { public Level level; public bool additive; public AsyncOperation op; }
 		struct Timed { public Object obj; public double due; }
 
@@ -69,7 +67,7 @@ namespace UnityEngine
 
 		public static void RegisterLevel(int index, string name, Action build)
 		{
-			Level l = new Level { index = index, name = name, build = build };
+			Level l = new Level { build = build };
 			s_LevelsByIndex[index] = l;
 			if (name != null) s_LevelsByName[name] = l;
 		}
@@ -110,7 +108,6 @@ namespace UnityEngine
 			Screen.ResetScreen();
 			GUI.ResetLabels();
 			PlayerPrefs.Reload();
-			Application.ResetLevelInfo();
 			Physics.Reset();
 		}
 
@@ -449,7 +446,6 @@ namespace UnityEngine
 				foreach (GameObject go in s_Objects.ToArray())
 					if (go.InScene && go.m_Transform.m_Parent == null && !go.m_DontDestroy) DestroyNow(go);
 				s_Objects.RemoveAll(go => go.m_Destroyed);
-				Application.SetLoadedLevel(l.level.index, l.level.name);
 			}
 			s_Building++;
 			try { l.level.build(); }

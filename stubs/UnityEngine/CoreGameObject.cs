@@ -88,12 +88,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-
 		public T GetComponent<T>()
 		{
 			foreach (Component c in m_Components) if (c is T) return (T)(object)c;
@@ -151,7 +145,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
 		public void SendMessage(string methodName) { Engine.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { Engine.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.Send(this, methodName, value, true, options); }
 
@@ -181,13 +174,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.ActiveSceneObjects()) if (go.m_Tag == tag) return go;
 			return null;
 		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.ActiveSceneObjects()) if (go.m_Tag == tag) list.Add(go);
-			return list.ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -197,27 +183,22 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public string tag { get { return m_GameObject.tag; } }
 		public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
 
 		public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
 		public Collider collider { get { return m_GameObject.collider; } }
 		public Camera camera { get { return m_GameObject.camera; } }
-		public Renderer renderer { get { return m_GameObject.renderer; } }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -237,8 +218,6 @@ namespace UnityEngine
 				else if (!value && m_EnableSent) { m_EnableSent = false; Engine.Call(mb, "OnDisable"); }
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -253,7 +232,5 @@ namespace UnityEngine
 
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, co => ReferenceEquals(co.m_Root, routine)); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, co => co.m_Method == methodName); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, co => ReferenceEquals(co, routine)); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, co => true); }
 	}
 }

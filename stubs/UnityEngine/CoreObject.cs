@@ -9,18 +9,14 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int s_NextId;
 		[NonSerialized] internal string m_Name;
 		[NonSerialized] internal bool m_Destroyed;
-		[NonSerialized] int m_InstanceId = ++s_NextId;
 
 		public string name
 		{
 			get { Component c = this as Component; return c != null ? (c.m_GameObject != null ? c.m_GameObject.m_Name : null) : m_Name; }
 			set { Component c = this as Component; if (c != null) { if (c.m_GameObject != null) c.m_GameObject.m_Name = value; } else m_Name = value; }
 		}
-
-		public int GetInstanceID() { return m_InstanceId; }
 
 		// A destroyed object compares equal to null and is false in a condition, as in Unity.
 		static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
@@ -48,7 +44,6 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) { foreach (Object o in Engine.SceneObjects(type)) return o; return null; }
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.SceneObjects(type)).ToArray(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -57,7 +52,7 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.m_InstanceId = ++s_NextId; return o; }
+		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 	}
 
 	// Instantiate following Unity's serialization: for the game's types public and [SerializeField] fields of serializable

@@ -21,8 +21,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isLoadingLevel { get { return Engine.IsLoading; } }
-		public static int loadedLevel { get; private set; }
-		public static string loadedLevelName { get; private set; } = "";
 
 		// From the SYSTEM_LANGUAGE environment variable (a SystemLanguage name); English by default.
 		public static SystemLanguage systemLanguage
@@ -36,10 +34,7 @@ namespace UnityEngine
 		}
 
 		public static void LoadLevel(int index) { Engine.RequestLoad(index, null, false); }
-		public static void LoadLevel(string name) { Engine.RequestLoad(0, name, false); }
-		public static void LoadLevelAdditive(int index) { Engine.RequestLoad(index, null, true); }
 		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(0, name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.RequestLoad(index, null, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Engine.RequestLoad(0, levelName, true); }
 
 		// Sends OnApplicationQuit to every script, saves PlayerPrefs and sets Engine.QuitRequested.
@@ -47,39 +42,31 @@ namespace UnityEngine
 
 		// No browser here: the URL goes to the log.
 		public static void OpenURL(string url) { Engine.Write("[OpenURL] " + url); }
-
-		internal static void SetLoadedLevel(int index, string name) { loadedLevel = index; loadedLevelName = name ?? ""; }
-		internal static void ResetLevelInfo() { SetLoadedLevel(0, ""); }
 	}
 
 	public sealed class Time
 	{
-		internal static double s_Time, s_Unscaled;
+		internal static double s_Time;
 
 		public static float deltaTime { get; private set; }
 		public static float time { get { return (float)s_Time; } }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float unscaledDeltaTime { get; private set; }
-		public static float unscaledTime { get { return (float)s_Unscaled; } }
-		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
 		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame(float dt)
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			s_Unscaled += dt;
 			deltaTime = dt * timeScale;
 			s_Time += deltaTime;
 		}
 
 		internal static void ResetTime()
 		{
-			s_Time = s_Unscaled = 0;
+			s_Time = 0;
 			deltaTime = unscaledDeltaTime = 0f;
 			timeScale = 1f;
-			fixedDeltaTime = 0.02f;
 			frameCount = 0;
 		}
 	}
@@ -88,13 +75,10 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-		public static bool fullScreen { get; set; }
-
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 
 		internal static void ResetScreen() { SetResolution(1280, 720, false); }
@@ -105,12 +89,9 @@ namespace UnityEngine
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 
 		public static void Log(object message) { Engine.Write("[Log] " + Text(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Write("[Warning] " + Text(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Engine.Write("[Error] " + Text(message)); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception) { Engine.LogException(exception); }
 	}
 
 	public class GUI
@@ -137,10 +118,8 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		byte[] m_Bytes = new byte[0];
+		byte[] m_Bytes;
 
-		public TextAsset() { }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
 		public string text { get { using (StreamReader r = new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true)) return r.ReadToEnd(); } }
@@ -239,7 +218,6 @@ namespace UnityEngine
 						if (p.Length != 3) continue;
 						string key = Unescape(p[1]), v = Unescape(p[2]);
 						if (p[0] == "i") s_Prefs[key] = int.Parse(v, CultureInfo.InvariantCulture);
-						else if (p[0] == "f") s_Prefs[key] = float.Parse(v, CultureInfo.InvariantCulture);
 						else s_Prefs[key] = v;
 					}
 				return s_Prefs;
@@ -272,24 +250,20 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
-		public static void SetFloat(string key, float value) { Prefs[key] = value; }
 		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
 		public static bool HasKey(string key) { return key != null && Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (key != null) Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Prefs)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string type = kv.Value is int ? "i" : "s";
+				string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				b.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
 			}
 			string file = FilePath;

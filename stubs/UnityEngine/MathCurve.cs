@@ -20,28 +20,9 @@ namespace UnityEngine
 		List<Keyframe> m_Keys = new List<Keyframe>();
 
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
-		{
-			get { return m_Keys.ToArray(); }
-			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
-		}
+		public AnimationCurve(params Keyframe[] keys) { m_Keys = new List<Keyframe>(keys ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 
 		public int length => m_Keys.Count;
-		public Keyframe this[int index] => m_Keys[index];
-
-		/// <summary>Inserts a key in time order; returns its index, or -1 if a key already sits at that time.</summary>
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-			if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-			m_Keys.Insert(i, key);
-			return i;
-		}
-
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
 		public float Evaluate(float time)
 		{

@@ -3,34 +3,25 @@ using System;
 
 namespace UnityEngine
 {
-	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1 }
 
-	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
+	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, MedQualityObstacleAvoidance = 2, HighQualityObstacleAvoidance = 4 }
 
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public bool hit { get; set; }
 	}
 
 	public sealed class NavMeshObstacle : Behaviour
 	{
 		public float radius = 0.5f;
-		public float height = 2f;
 		public bool carving;
 	}
 
 	public sealed class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
-		public float angularSpeed = 120f;
-		public float acceleration = 8f; // stored only: the agent moves at full speed at once
 		public float stoppingDistance;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public bool updatePosition = true;
 		public bool updateRotation = true;
 		public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 
@@ -42,11 +33,11 @@ namespace UnityEngine
 		public bool pathPending { get { return false; } }
 		public bool isPathStale { get { return false; } }
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
-		public Vector3 destination { get { return m_HasPath ? m_Destination : transform.position; } set { SetDestination(value); } }
+		public Vector3 destination { get { return m_HasPath ? m_Destination : transform.position; } }
 		public float remainingDistance { get { return m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f; } }
 
 		// The simulated position; without a mesh it is the transform's position.
-		public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
+		public Vector3 nextPosition { set { transform.position = value; } }
 
 		// Unity-4 behaviour: setting a destination also resumes a stopped agent.
 		public bool SetDestination(Vector3 target)
@@ -58,7 +49,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() { m_Stopped = true; velocity = Vector3.zero; }
-		public void Resume() { m_Stopped = false; }
 		public void ResetPath() { m_HasPath = false; }
 		public void Move(Vector3 offset) { transform.position += offset; }
 
@@ -72,7 +62,7 @@ namespace UnityEngine
 
 		public bool FindClosestEdge(out NavMeshHit hit)
 		{
-			hit = new NavMeshHit { position = transform.position, hit = true };
+			hit = new NavMeshHit { position = transform.position };
 			return true;
 		}
 
@@ -89,11 +79,11 @@ namespace UnityEngine
 			float step = Math.Min(speed * dt, dist);
 			Vector3 dir = d / dist;
 			velocity = dir * speed;
-			if (updatePosition) transform.position = step >= dist ? m_Destination : pos + dir * step;
+			transform.position = step >= dist ? m_Destination : pos + dir * step;
 			if (step >= dist) velocity = Vector3.zero;
 			Vector3 flat = new Vector3(dir.x, 0f, dir.z);
 			if (updateRotation && flat.sqrMagnitude > 1e-8f)
-				transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * dt);
+				transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), 120f * dt); // Unity's default angular speed
 		}
 
 		// Called by the frame loop once per frame after Update and the coroutines.

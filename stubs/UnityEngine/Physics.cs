@@ -29,7 +29,7 @@ namespace UnityEngine
 			{
 				if (c.gameObject.layer == IgnoreRaycastLayer) continue;
 				float t = c.RayEntry(r);
-				if (t >= 0f && t <= distance) hits.Add(new RaycastHit { m_Collider = c, distance = t, point = r.origin + r.direction * t });
+				if (t >= 0f && t <= distance) hits.Add(new RaycastHit { m_Collider = c, distance = t });
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();

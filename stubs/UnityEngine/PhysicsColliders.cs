@@ -11,8 +11,6 @@ namespace UnityEngine
 		// Colliders are Components with their own enabled flag in Unity (not Behaviours).
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-		public Bounds bounds { get { Vector3 min, max; GetAabb(out min, out max); return new Bounds((min + max) * 0.5f, max - min); } }
-
 		internal virtual void GetAabb(out Vector3 min, out Vector3 max) { min = max = transform.position; }
 
 		// Distance along the ray to the entry point, or -1 (rays starting inside a collider do not hit it, as in Unity).
@@ -103,25 +101,21 @@ namespace UnityEngine
 
 	public sealed class Rigidbody : Component
 	{
-		public float mass = 1f;
 		public bool useGravity = true; // stored only: there is no ground collision, so gravity is not applied
 		public bool isKinematic;
 		public float sleepVelocity = 0.14f;
 		[NonSerialized] public Vector3 velocity;
 		[NonSerialized] Vector3 m_Force;
 
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } }
 
-		public void AddForce(Vector3 force) { m_Force += force; }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
 		public void AddRelativeForce(Vector3 force) { m_Force += transform.rotation * force; }
 		public void AddRelativeForce(float x, float y, float z) { AddRelativeForce(new Vector3(x, y, z)); }
 
 		internal void Integrate(float dt)
 		{
 			if (isKinematic) { m_Force = Vector3.zero; return; }
-			velocity += m_Force * (dt / (mass > 0f ? mass : 1f));
+			velocity += m_Force * dt; // a mass of 1
 			m_Force = Vector3.zero;
 			if (velocity != Vector3.zero) transform.position += velocity * dt;
 		}
@@ -130,10 +124,8 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		internal Collider m_Collider;
-		public Vector3 point;
 		public float distance;
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider == null ? null : m_Collider.attachedRigidbody != null ? m_Collider.attachedRigidbody.transform : m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
 }

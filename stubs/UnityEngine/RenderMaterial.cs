@@ -19,7 +19,7 @@ namespace UnityEngine
 			m_Floats = new Dictionary<string, float>(source.m_Floats);
 		}
 
-		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
+		public Shader shader { get { return m_Shader; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
@@ -52,7 +52,7 @@ namespace UnityEngine
 
 	public sealed class Gizmos
 	{
-		public static Color color { get; set; } = Color.white;
+		public static Color color { set { } }
 
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Mesh (engine replacement: mesh data arrays with submeshes, no GPU upload).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -23,7 +22,6 @@ namespace UnityEngine
 		public Vector2[] uv { get { return Copy(m_Uv); } set { m_Uv = Copy(value); } }
 		public Vector2[] uv2 { get { return Copy(m_Uv2); } set { m_Uv2 = Copy(value); } }
 		public Color32[] colors32 { get { return Copy(m_Colors32); } set { m_Colors32 = Copy(value); } }
-		public int vertexCount => m_Vertices.Length;
 
 		/// <summary>Changing the count keeps the existing submeshes and adds empty ones.</summary>
 		public int subMeshCount
@@ -37,12 +35,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>All submeshes' triangles; setting makes a single submesh.</summary>
-		public int[] triangles
-		{
-			get { List<int> all = new List<int>(); foreach (int[] s in m_SubMeshes) all.AddRange(s); return all.ToArray(); }
-			set { m_SubMeshes = new int[][] { Copy(value) }; }
-		}
+		/// <summary>Setting makes a single submesh.</summary>
+		public int[] triangles { set { m_SubMeshes = new int[][] { Copy(value) }; } }
 
 		public int[] GetTriangles(int submesh)
 		{

@@ -46,7 +46,6 @@ namespace UnityEngine
 				for (int i = 0; i < r.Length; i++) r[i] = Instance(i);
 				return r;
 			}
-			set { sharedMaterials = value; }
 		}
 
 		Material Instance(int i)
@@ -69,10 +68,7 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		Mesh m_Mesh;
 		float[] m_Weights = new float[0];
-
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 
 		public float GetBlendShapeWeight(int index) => index >= 0 && index < m_Weights.Length ? m_Weights[index] : 0f;
 
@@ -88,10 +84,5 @@ namespace UnityEngine
 
 	public sealed class TextMesh : Component
 	{
-		string m_Text = "";
-		Color m_Color = Color.white;
-
-		public string text { get { return m_Text; } set { m_Text = value; } }
-		public Color color { get { return m_Color; } set { m_Color = value; } }
 	}
 }
