@@ -20,10 +20,7 @@ public class MasterAudio : MonoBehaviour
 	{
 		public string name;
 		public Transform follow;                 // 3D sounds: the transform followed, else null
-		public float volume;
-		public float? pitch;
 		public float delay;
-		public string variation;
 	}
 
 	class Fade
@@ -92,24 +89,24 @@ public class MasterAudio : MonoBehaviour
 	public static void PlaySound(string sType, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null, bool isChaining = false, bool isSingleSubscribedPlay = false)
 	{
 		Write("PlaySound " + sType);
-		Add(sType, null, volumePercentage, pitch, delaySoundTime, variationName);
+		Add(sType, null, delaySoundTime);
 	}
 
 	public static void PlaySound3DFollowTransform(string sType, Transform sourceTrans, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null)
 	{
 		Write("PlaySound3DFollowTransform " + sType + " " + (sourceTrans == null ? "null" : sourceTrans.name));
-		Add(sType, sourceTrans, volumePercentage, pitch, delaySoundTime, variationName);
+		Add(sType, sourceTrans, delaySoundTime);
 	}
 
 	public static void PlaySound3DFollowTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null)
 	{
 		Write("PlaySound3DFollowTransformAndForget " + sType + " " + (sourceTrans == null ? "null" : sourceTrans.name));
-		Add(sType, sourceTrans, volumePercentage, pitch, delaySoundTime, variationName);
+		Add(sType, sourceTrans, delaySoundTime);
 	}
 
-	static void Add(string sType, Transform follow, float volume, float? pitch, float delay, string variation)
+	static void Add(string sType, Transform follow, float delay)
 	{
-		State.sounds.Add(new PlayingSound { name = sType, follow = follow, volume = volume, pitch = pitch, delay = delay, variation = variation });
+		State.sounds.Add(new PlayingSound { name = sType, follow = follow, delay = delay });
 	}
 
 	public static void StopAllOfSound(string sType)

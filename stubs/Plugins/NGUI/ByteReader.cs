@@ -8,22 +8,13 @@ public class BetterList<T>
 	public T[] buffer = new T[0];
 	public int size;
 
-	public T this[int i] { get { return buffer[i]; } set { buffer[i] = value; } }
+	public T this[int i] { get { return buffer[i]; } }
 
 	public void Add(T item)
 	{
 		if (size == buffer.Length)
 			System.Array.Resize(ref buffer, size == 0 ? 8 : size * 2);
 		buffer[size++] = item;
-	}
-
-	public void Clear() { size = 0; }
-
-	public T[] ToArray()
-	{
-		T[] a = new T[size];
-		System.Array.Copy(buffer, a, size);
-		return a;
 	}
 
 	public IEnumerator<T> GetEnumerator()
@@ -45,8 +36,6 @@ public class ByteReader
 		if (mText.Length > 0 && mText[0] == '\uFEFF')
 			mPos = 1;
 	}
-
-	public ByteReader(TextAsset asset) : this(asset != null ? asset.bytes : null) { }
 
 	public bool canRead { get { return mPos < mText.Length; } }
 

@@ -14,22 +14,11 @@ public class EventDelegate
 
 	public MonoBehaviour target;
 	public string methodName;
-	public bool oneShot;
 
 	/// <summary>Only for callbacks whose target is not a MonoBehaviour (lambdas, static methods); not cloned.</summary>
 	[System.NonSerialized] Callback mCached;
 
-	public EventDelegate() { }
-
 	public EventDelegate(Callback call) { Set(call); }
-
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		this.target = target;
-		this.methodName = methodName;
-	}
-
-	public bool isValid { get { return (target != null && !string.IsNullOrEmpty(methodName)) || mCached != null; } }
 
 	void Set(Callback call)
 	{
@@ -86,10 +75,8 @@ public class EventDelegate
 		return (object)call.Target == target && call.Method.Name == methodName;
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
 	/// <summary>Appends the callback unless it is already in the list.</summary>
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null)
 			return null;
@@ -97,38 +84,17 @@ public class EventDelegate
 			if (d != null && d.Matches(callback))
 				return d;
 		EventDelegate ed = new EventDelegate(callback);
-		ed.oneShot = oneShot;
 		list.Add(ed);
 		return ed;
 	}
 
-	/// <summary>Replaces the whole list with this one callback.</summary>
-	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null)
-			return null;
-		list.Clear();
-		return Add(list, callback);
-	}
-
-	/// <summary>Runs every delegate in order; one-shot delegates are removed after running.</summary>
+	/// <summary>Runs every delegate in order.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null)
 			return;
-		for (int i = 0; i < list.Count; )
-		{
-			EventDelegate d = list[i];
-			if (d != null)
-			{
-				d.Execute();
-				if (d.oneShot && i < list.Count && list[i] == d)
-				{
-					list.RemoveAt(i);
-					continue;
-				}
-			}
-			++i;
-		}
+		for (int i = 0; i < list.Count; ++i)
+			if (list[i] != null)
+				list[i].Execute();
 	}
 }

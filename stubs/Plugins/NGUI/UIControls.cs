@@ -5,20 +5,13 @@ using UnityEngine;
 /// <summary>Runs onClick when the OnClick message reaches it (NGUI's input sends it on a tap).</summary>
 public class UIButton : MonoBehaviour
 {
-	public static UIButton current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-
-	public bool isEnabled { get { return enabled; } set { enabled = value; } }
 
 	public void OnClick()
 	{
 		if (!enabled)
 			return;
-		UIButton before = current;
-		current = this;
 		EventDelegate.Execute(onClick);
-		current = before;
 	}
 }
 
@@ -51,54 +44,18 @@ public class UIProgressBar : MonoBehaviour
 
 public class UISlider : UIProgressBar { }
 
-/// <summary>Lays out its children in cells.</summary>
+/// <summary>Lays out its children in a row of cells.</summary>
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	/// <summary>Cells per row (Horizontal) or column (Vertical); 0 = a single line.</summary>
-	public int maxPerLine;
-	/// <summary>Order by name instead of sibling order.</summary>
-	public bool sorted;
-	public bool hideInactive = true;
-	public bool repositionNow;
-
 	void Start() { Reposition(); }
 
-	void Update()
-	{
-		if (repositionNow)
-		{
-			repositionNow = false;
-			Reposition();
-		}
-	}
-
-	/// <summary>Places the children (active ones only with hideInactive) in cells, keeping each one's z.</summary>
+	/// <summary>Places the active children in 200-unit cells, in sibling order, keeping each one's z.</summary>
 	public void Reposition()
 	{
-		List<Transform> list = new List<Transform>();
+		int x = 0;
 		foreach (Transform t in transform)
-			if (t != null && (!hideInactive || t.gameObject.activeSelf))
-				list.Add(t);
-		if (sorted)
-			list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		int x = 0, y = 0;
-		foreach (Transform t in list)
-		{
-			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
-		}
+			if (t != null && t.gameObject.activeSelf)
+				t.localPosition = new Vector3(200f * x++, 0f, t.localPosition.z);
 	}
 }
 
@@ -108,12 +65,6 @@ public class UIGrid : MonoBehaviour
 /// </summary>
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted }
-
-	public Movement movement = Movement.Vertical;
-	/// <summary>Scroll(1) moves the content by scrollWheelFactor clip-region heights (widths when horizontal).</summary>
-	public float scrollWheelFactor = 0.25f;
-
 	[System.NonSerialized] bool mSpring;
 	[System.NonSerialized] Vector3 mSpringTarget;
 
@@ -122,23 +73,20 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>Bounds of the content in this object's local space.</summary>
 	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
 
-	bool canMoveX { get { return movement != Movement.Vertical; } }
-	bool canMoveY { get { return movement != Movement.Horizontal; } }
-
 	Vector4 Clip()
 	{
 		UIPanel p = panel;
 		return p != null ? p.finalClipRegion : new Vector4(0f, 0f, Screen.width, Screen.height);
 	}
 
-	/// <summary>True when the content is larger than the clip region along a movable axis.</summary>
+	/// <summary>True when the content is taller than the clip region (the view scrolls vertically).</summary>
 	public bool shouldMove
 	{
 		get
 		{
 			Bounds b = bounds;
 			Vector4 c = Clip();
-			return (canMoveX && b.size.x > c.z + 0.001f) || (canMoveY && b.size.y > c.w + 0.001f);
+			return b.size.y > c.w + 0.001f;
 		}
 	}
 
@@ -151,17 +99,14 @@ public class UIScrollView : MonoBehaviour
 			p.clipOffset = new Vector2(p.clipOffset.x - offset.x, p.clipOffset.y - offset.y);
 	}
 
-	/// <summary>Scroll-wheel style move: a negative delta moves the content up (vertical) or left (horizontal).</summary>
+	/// <summary>Scroll-wheel style move: a negative delta moves the content up, Scroll(1) down by a quarter of the clip region.</summary>
 	public void Scroll(float delta)
 	{
 		if (!enabled || !gameObject.activeInHierarchy || delta == 0f || !shouldMove)
 			return;
 		mSpring = false;
 		Vector4 c = Clip();
-		if (movement == Movement.Horizontal)
-			MoveRelative(new Vector3(delta * scrollWheelFactor * c.z, 0f, 0f));
-		else
-			MoveRelative(new Vector3(0f, -delta * scrollWheelFactor * c.w, 0f));
+		MoveRelative(new Vector3(0f, -delta * 0.25f * c.w, 0f));
 	}
 
 	/// <summary>Offset that brings the content back inside the clip region (or to cover it when larger).</summary>
@@ -169,12 +114,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		Bounds b = bounds;
 		Vector4 c = Clip();
-		Vector3 off = Vector3.zero;
-		if (canMoveX)
-			off.x = Constrain(b.min.x, b.max.x, c.x - c.z * 0.5f, c.x + c.z * 0.5f);
-		if (canMoveY)
-			off.y = Constrain(b.min.y, b.max.y, c.y - c.w * 0.5f, c.y + c.w * 0.5f);
-		return off;
+		return new Vector3(0f, Constrain(b.min.y, b.max.y, c.y - c.w * 0.5f, c.y + c.w * 0.5f), 0f);
 	}
 
 	static float Constrain(float min, float max, float clipMin, float clipMax)
@@ -206,18 +146,13 @@ public class UIScrollView : MonoBehaviour
 		return true;
 	}
 
-	/// <summary>Puts the content's top (vertical) / left (horizontal) edge on the clip region's.</summary>
+	/// <summary>Puts the content's top edge on the clip region's.</summary>
 	public void ResetPosition()
 	{
 		Bounds b = bounds;
 		Vector4 c = Clip();
-		Vector3 off = Vector3.zero;
-		if (canMoveX)
-			off.x = (c.x - c.z * 0.5f) - b.min.x;
-		if (canMoveY)
-			off.y = (c.y + c.w * 0.5f) - b.max.y;
 		mSpring = false;
-		MoveRelative(off);
+		MoveRelative(new Vector3(0f, (c.y + c.w * 0.5f) - b.max.y, 0f));
 	}
 
 	void Update()
@@ -251,7 +186,5 @@ public class UIDragScrollView : MonoBehaviour
 
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-
-	public Side side = Side.Center;
+	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom }
 }

@@ -9,10 +9,7 @@ using UnityEngine;
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
-	/// <summary>The tween whose onFinished callbacks are running.</summary>
-	public static UITweener current;
+	public enum Style { Once, PingPong }
 
 	public Style style = Style.Once;
 	public AnimationCurve animationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -26,7 +23,7 @@ public abstract class UITweener : MonoBehaviour
 	[System.NonSerialized] float mDelayLeft;
 	[System.NonSerialized] float mFactor;
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
+	public float tweenFactor { get { return mFactor; } }
 
 	/// <summary>Factor change per second, negative while playing in reverse.</summary>
 	public float amountPerDelta
@@ -51,11 +48,7 @@ public abstract class UITweener : MonoBehaviour
 		}
 		mFactor += amountPerDelta * delta;
 
-		if (style == Style.Loop)
-		{
-			mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
+		if (style == Style.PingPong)
 		{
 			if (mFactor > 1f)
 			{
@@ -75,10 +68,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			UITweener before = current;
-			current = this;
 			EventDelegate.Execute(onFinished);
-			current = before;
 		}
 		else
 		{
@@ -143,8 +133,6 @@ public abstract class UITweener : MonoBehaviour
 			comp.enabled = false;
 		}
 	}
-
-	protected static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 }
 
 /// <summary>Tweens the alpha of the UIRect (widget or panel) on the same object.</summary>

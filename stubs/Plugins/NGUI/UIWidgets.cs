@@ -6,27 +6,16 @@ public abstract class UIRect : MonoBehaviour
 {
 	public abstract float alpha { get; set; }
 
-	/// <summary>The alpha actually shown: own alpha times the alpha of the panel(s) above.</summary>
-	public abstract float finalAlpha { get; }
-
 	protected virtual void OnEnable() { }
 	protected virtual void OnDisable() { }
-
-	/// <summary>Nearest UIPanel above this object (the object itself excluded).</summary>
-	protected UIPanel ParentPanel()
-	{
-		Transform p = transform.parent;
-		return p != null ? p.GetComponentInParent<UIPanel>() : null;
-	}
 }
 
-/// <summary>A rectangle of width x height around its pivot, with a colour and a depth.</summary>
+/// <summary>A rectangle of width x height around its pivot, with a colour.</summary>
 public class UIWidget : UIRect
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { Top, Center }
 
 	public Pivot pivot = Pivot.Center;
-	public int depth;
 	/// <summary>While true, the BoxCollider on this object follows the widget's size.</summary>
 	public bool autoResizeBoxCollider;
 	protected Color mColor = Color.white;
@@ -36,15 +25,6 @@ public class UIWidget : UIRect
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
 
-	public override float finalAlpha
-	{
-		get
-		{
-			UIPanel p = GetComponentInParent<UIPanel>();
-			return p != null ? alpha * p.finalAlpha : alpha;
-		}
-	}
-
 	public int width { get { return mWidth; } set { mWidth = Mathf.Max(0, value); ResizeCollider(); } }
 	public virtual int height { get { return mHeight; } set { mHeight = Mathf.Max(0, value); ResizeCollider(); } }
 
@@ -53,16 +33,8 @@ public class UIWidget : UIRect
 	/// <summary>Local bounds of the widget's rectangle, placed by the pivot.</summary>
 	public virtual Bounds CalculateBounds()
 	{
-		return RectBounds(mWidth, height);
-	}
-
-	protected Bounds RectBounds(float w, float h)
-	{
-		float px = (pivot == Pivot.TopLeft || pivot == Pivot.Left || pivot == Pivot.BottomLeft) ? 0f
-			: (pivot == Pivot.TopRight || pivot == Pivot.Right || pivot == Pivot.BottomRight) ? 1f : 0.5f;
-		float py = (pivot == Pivot.BottomLeft || pivot == Pivot.Bottom || pivot == Pivot.BottomRight) ? 0f
-			: (pivot == Pivot.TopLeft || pivot == Pivot.Top || pivot == Pivot.TopRight) ? 1f : 0.5f;
-		return new Bounds(new Vector3((0.5f - px) * w, (0.5f - py) * h, 0f), new Vector3(w, h, 0f));
+		float h = height;
+		return new Bounds(new Vector3(0f, pivot == Pivot.Top ? -0.5f * h : 0f, 0f), new Vector3(mWidth, h, 0f));
 	}
 
 	/// <summary>Snaps the position to whole units and the scale to +/-1.</summary>
@@ -98,11 +70,9 @@ public class UIWidget : UIRect
 	}
 }
 
-/// <summary>Text widget. Its height follows its line count and font size.</summary>
+/// <summary>Text widget. Its height follows its line count (16 units a line).</summary>
 public class UILabel : UIWidget
 {
-	public int fontSize = 16;
-	public int spacingY;
 	string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; ResizeCollider(); } }
@@ -111,7 +81,7 @@ public class UILabel : UIWidget
 
 	public override int height
 	{
-		get { int n = lineCount; return n == 0 ? 0 : n * fontSize + (n - 1) * spacingY; }
+		get { return lineCount * 16; }
 		set { }
 	}
 }
@@ -153,15 +123,6 @@ public class UIPanel : UIRect
 	float mAlpha = 1f;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
-
-	public override float finalAlpha
-	{
-		get
-		{
-			UIPanel p = ParentPanel();
-			return p != null ? mAlpha * p.finalAlpha : mAlpha;
-		}
-	}
 
 	/// <summary>Clip region in local space as (centre x, centre y, width, height); the screen when not clipping.</summary>
 	public Vector4 finalClipRegion

@@ -36,15 +36,13 @@ namespace JaltaVan
 	[AttributeUsage(AttributeTargets.Class)]
 	public class USequencerEventAttribute : Attribute
 	{
-		public string EventPath { get; private set; }
-		public USequencerEventAttribute(string eventPath) { EventPath = eventPath; }
+		public USequencerEventAttribute(string eventPath) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public class USequencerFriendlyNameAttribute : Attribute
 	{
-		public string FriendlyName { get; private set; }
-		public USequencerFriendlyNameAttribute(string friendlyName) { FriendlyName = friendlyName; }
+		public USequencerFriendlyNameAttribute(string friendlyName) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

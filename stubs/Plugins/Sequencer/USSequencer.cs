@@ -28,7 +28,7 @@ namespace JaltaVan
 		public bool IsPlaying { get { return playing; } }
 		public bool IsLopping { get { return isLooping; } set { isLooping = value; } }
 		public float PlaybackRate { get { return playbackRate; } set { playbackRate = value; } }
-		public float RunningTime { get { return runningTime; } set { runningTime = Mathf.Max(0f, value); } }
+		public float RunningTime { get { return runningTime; } }
 
 		public float Duration
 		{
