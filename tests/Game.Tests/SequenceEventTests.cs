@@ -459,21 +459,22 @@ public class SequenceEventTests : GameTest
 	}
 
 	[Fact]
-	public void PickUpObjectWalksToThePotatoPicksItUpAndGoesOn()
+	public void PickUpObjectWalksToThePeelPicksItUpAndGoesOn()
 	{
-		GameObject potato = null;
+		GameObject peel = null;
 		Play(root =>
 		{
-			potato = Potato(Inno.transform.position + new Vector3(4f, 0f, 0f));
+			peel = Potato(Inno.transform.position + new Vector3(4f, 0f, 0f));
+			peel.GetComponent<SingleWaste>().carryableType = CarryableType.Peels; // not one the innovator takes by touching
 			USPickUpObject pick = Ev<USPickUpObject>(0f);
 			pick.useInnovator = true;
-			pick.carryTarget = potato.GetComponent<SingleWaste>();
+			pick.carryTarget = peel.GetComponent<SingleWaste>();
 		}, 0.3f);
 		Assert.False(seq.IsPlaying);
-		Assert.True(potato.activeSelf);
+		Assert.True(peel.activeSelf);
 		Wait(0.8f);
 		Assert.True(InState("ChipTake"));
-		Assert.False(potato.activeSelf);
+		Assert.False(peel.activeSelf);
 		Assert.True(Finished);
 	}
 
