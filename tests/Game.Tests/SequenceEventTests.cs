@@ -413,20 +413,28 @@ public class SequenceEventTests : GameTest
 	[Fact]
 	public void MultiMoveAgentToWaitsUntilAllHaveArrived()
 	{
-		Transform spot = null;
+		Transform spot = null, far = null;
+		Villager baker = null;
 		Play(root =>
 		{
-			spot = Levels.Child("Spot", root, Inno.transform.position + new Vector3(0f, 0f, 6f)).transform;
+			spot = Levels.Child("Spot", root, Inno.transform.position + new Vector3(0f, 0f, 3f)).transform;
+			far = Levels.Child("Far", root, new Vector3(-10f, 0f, 10f)).transform;
+			baker = World.Villager("Baker", new Vector3(10f, 0f, 10f));
+			baker.alwaysSkeptic = true;
 			USMultiMoveAgentTo multi = Ev<USMultiMoveAgentTo>(0f);
 			multi.agentsToMove.Add(new USMultiMoveAgentTo.AgentMovementData
 			{
 				useInnovator = true, destination = spot, useArrivalRotation = true, faceTheCamera = true,
 			});
-		}, 0.5f);
-		Assert.False(seq.IsPlaying);
-		Wait(1.5f);
+			multi.agentsToMove.Add(new USMultiMoveAgentTo.AgentMovementData { villagerName = "Baker", destination = far, useArrivalRotation = true, targetInnovator = true });
+		}, 2f);
+		// The innovator is there and turned; the villager still walks.
 		Near(spot.position, Inno.transform.position);
 		Near(Vector3.back, Inno.transform.forward);
+		Assert.False(seq.IsPlaying);
+		Wait(5f);
+		Near(far.position, baker.transform.position, 0.5f);
+		Near((Inno.transform.position - far.position).normalized, baker.transform.forward);
 		Assert.True(Finished);
 	}
 
@@ -475,6 +483,130 @@ public class SequenceEventTests : GameTest
 		Wait(0.8f);
 		Assert.True(InState("ChipTake"));
 		Assert.False(peel.activeSelf);
+		Assert.True(Finished);
+	}
+
+	[Fact]
+	public void FollowUnfollowAndEveryoneUnfollowChangeWhoFollows()
+	{
+		Villager mayor = null, baker = null;
+		Play(root =>
+		{
+			mayor = World.Villager("Mayor", new Vector3(10f, 0f, 0f), "Villager_Follow");
+			mayor.followersRequirements = 3; // not believers: only the events make them follow
+			baker = World.Villager("Baker", new Vector3(10f, 0f, 4f));
+			baker.followersRequirements = 3;
+			Ev<USFollowInnovator>(0f).villagerName = "Mayor";
+			Ev<USFollowInnovator>(0f).villager = baker;
+			Ev<USUnfollowInnovator>(1f).villagerName = "Mayor";
+			Ev<USEveryoneUnfollow>(1.5f);
+		}, 0.8f);
+		Assert.Equal(new[] { mayor, baker }, Inno.followers);
+		Assert.True(mayor.transform.position.x < 8f && baker.transform.position.x < 8f);
+		Assert.Contains(MainMenuManager.instance.speechBubblesParent.GetComponentsInChildren<UILabel>(), l => l.text == "I will follow you!");
+		Wait(0.5f);
+		Assert.Equal(new[] { baker }, Inno.followers);
+		Assert.True(mayor.IsInState(Villager.VillagerState.IdleSkeptic));
+		Wait(0.5f);
+		Assert.Empty(Inno.followers);
+		Assert.True(baker.alwaysSkeptic && !baker.IsBeliever());
+		Assert.False(mayor.alwaysSkeptic);
+	}
+
+	[Fact]
+	public void ChangeFollowerRequirementsReplacesThemAndLetsTheVillagerGo()
+	{
+		Villager baker = null;
+		Play(root =>
+		{
+			baker = World.Villager("Baker", new Vector3(10f, 0f, 0f));
+			baker.researchRequirements.Add("Running");
+			Ev<USFollowInnovator>(0f).villager = baker;
+			USChangeFollowerRequirements change = Ev<USChangeFollowerRequirements>(0.5f);
+			change.villagerName = "Baker";
+			change.researchRequirements.Add("Basket");
+			change.progressionMarkerRequirement = "Bridge_Built";
+			change.followersRequirements = 2;
+		}, 0.3f);
+		Assert.Contains(baker, Inno.followers);
+		Wait(0.5f);
+		Assert.Empty(Inno.followers);
+		Assert.Equal(new[] { "Basket" }, baker.researchRequirements);
+		Assert.Equal("Bridge_Built", baker.progressionMarkerRequirement);
+		Assert.Equal(2, baker.followersRequirements);
+		Assert.False(baker.IsBeliever());
+	}
+
+	[Fact]
+	public void ChangeInteractableRequirementHidesTheSpotsUntilTheNewMarkerIsDone()
+	{
+		VillagerCountTrigger ring = null;
+		Play(root =>
+		{
+			ring = Levels.Child<VillagerCountTrigger>("Ring", root, new Vector3(-6f, 0f, 6f));
+			ring.villagersCount = 2;
+			USChangeInteractableRequirement change = Ev<USChangeInteractableRequirement>(0.2f);
+			change.targetInteractionObject = ring;
+			change.requiredProgressionMarker = "Gate_Opened";
+			Ev<USMarkProgressionDone>(0.8f).progressionMarker = "Gate_Opened";
+		}, 0.1f);
+		Func<bool[]> spots = () => ring.GetComponentsInChildren<MeshRenderer>(true).Select(r => r.gameObject.activeInHierarchy).ToArray();
+		Assert.Equal(new[] { true, true }, spots());
+		Wait(0.4f);
+		Assert.Equal(new[] { false, false }, spots());
+		Assert.Equal("Gate_Opened", ring.requiredProgressionMarker);
+		Wait(0.5f);
+		Assert.Equal(new[] { true, true }, spots());
+	}
+
+	[Fact]
+	public void ChangeVillagerEmotionShowsTheEmotionForItsDuration()
+	{
+		Material face = null;
+		Play(root =>
+		{
+			Villager baker = World.Villager("Baker", new Vector3(10f, 0f, 0f));
+			Levels.Child<SkinnedMeshRenderer>("Face", baker.meshParent).sharedMaterials = new[] { new Material(Shader.Find("Character_Face")) };
+			baker.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Normal" });
+			baker.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Joy", textureOffset = new Vector2(0.5f, 0.25f) });
+			USChangeVillagerEmotion joy = Ev<USChangeVillagerEmotion>(0f, 0.5f);
+			joy.villagerName = "Baker";
+			joy.wantedEmotion = "Joy";
+		}, 0.3f);
+		face = Levels.Game.GetVillagerByName("Baker").GetComponentInChildren<SkinnedMeshRenderer>().material;
+		Assert.Equal(0.5f, face.GetFloat("_OffsetX"));
+		Assert.Equal(0.25f, face.GetFloat("_OffsetY"));
+		Wait(0.5f);
+		Assert.Equal("Normal", Levels.Game.GetVillagerByName("Baker").currentEmotion);
+		Assert.Equal(0f, face.GetFloat("_OffsetX"));
+	}
+
+	[Fact]
+	public void BuyItemFromMonsterHoldsTheTimelineWhileTheVillagerFeedsTheMonster()
+	{
+		Villager baker = null;
+		Play(root =>
+		{
+			Villager monster = World.Villager("Monster", new Vector3(0f, 0f, 16f));
+			monster.alwaysSkeptic = true;
+			RuntimeAnimatorController c = Levels.CharacterController();
+			c.AddState("MonsterGiveObject", 1.5f);
+			c.AddTransition("Any", "MonsterGiveObject", "GiveObject");
+			c.AddTransition("MonsterGiveObject", "Idle", null);
+			monster.meshParent.GetComponent<Animator>().runtimeAnimatorController = c;
+			foreach (string bone in new[] { "Item_Ref", "MounthTop", "MounthDown", "Bip001 Neck", "Peel_Fall" })
+				Levels.Child(bone, monster.transform, Vector3.up * 3f);
+			Levels.Child<BoxCollider>("Centre", monster.transform).gameObject.AddComponent<ResearchCenter>();
+			baker = World.Villager("Baker", new Vector3(6f, 0f, 8f));
+			baker.alwaysSkeptic = true;
+			USBuyItemFromMonster buy = Ev<USBuyItemFromMonster>(0f);
+			buy.villagerName = "Baker";
+			buy.objectToBuyPrefab = Levels.Prefab(new GameObject("Cake"));
+		}, 4f);
+		Assert.False(seq.IsPlaying);
+		Near(new Vector3(0f, 0f, 21f), baker.transform.position, 0.5f);
+		Wait(11f);
+		Assert.Equal(5, Engine.Log.Count(l => l == "[MasterAudio] PlaySound Throwing_To_Monster"));
 		Assert.True(Finished);
 	}
 
