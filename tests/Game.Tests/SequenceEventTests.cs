@@ -213,11 +213,7 @@ public class SequenceEventTests : GameTest
 		StorageArea storage = null;
 		Play(root =>
 		{
-			GameObject go = Levels.Child("Storage", root, new Vector3(5f, 0f, 5f));
-			go.AddComponent<SphereCollider>().isTrigger = true;
-			storage = go.AddComponent<StorageArea>();
-			storage.trashPileParent = Levels.Child("Trash", go.transform);
-			storage.indicatorVisualsParent = Levels.Child("Indicator", go.transform);
+			storage = World.Storage("Storage", new Vector3(5f, 0f, 5f), 50);
 			Ev<USSetCurrentStorage>(0f).storageArea = storage;
 			Ev<USSetCurrentStorage>(0.5f);
 		}, 0.3f);
