@@ -1,3 +1,4 @@
+// Issue 14: every cutscene event, played through a sequence in the main level, and the sequencer's sample scripts.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -558,22 +559,22 @@ public class SequenceEventTests : GameTest
 	[Fact]
 	public void ChangeVillagerEmotionShowsTheEmotionForItsDuration()
 	{
-		Material face = null;
 		Play(root =>
 		{
-			Villager baker = World.Villager("Baker", new Vector3(10f, 0f, 0f));
-			Levels.Child<SkinnedMeshRenderer>("Face", baker.meshParent).sharedMaterials = new[] { new Material(Shader.Find("Character_Face")) };
-			baker.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Normal" });
-			baker.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Joy", textureOffset = new Vector2(0.5f, 0.25f) });
+			Villager v = World.Villager("Baker", new Vector3(10f, 0f, 0f));
+			Levels.Child<SkinnedMeshRenderer>("Face", v.meshParent).sharedMaterials = new[] { new Material(Shader.Find("Character_Face")) };
+			v.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Normal" });
+			v.availableEmotions.Add(new Character.EmotionOffsets { emotion = "Joy", textureOffset = new Vector2(0.5f, 0.25f) });
 			USChangeVillagerEmotion joy = Ev<USChangeVillagerEmotion>(0f, 0.5f);
 			joy.villagerName = "Baker";
 			joy.wantedEmotion = "Joy";
 		}, 0.3f);
-		face = Levels.Game.GetVillagerByName("Baker").GetComponentInChildren<SkinnedMeshRenderer>().material;
+		Villager baker = Game.GetVillagerByName("Baker");
+		Material face = baker.GetComponentInChildren<SkinnedMeshRenderer>().material;
 		Assert.Equal(0.5f, face.GetFloat("_OffsetX"));
 		Assert.Equal(0.25f, face.GetFloat("_OffsetY"));
 		Wait(0.5f);
-		Assert.Equal("Normal", Levels.Game.GetVillagerByName("Baker").currentEmotion);
+		Assert.Equal("Normal", baker.currentEmotion);
 		Assert.Equal(0f, face.GetFloat("_OffsetX"));
 	}
 
