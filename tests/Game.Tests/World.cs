@@ -1,15 +1,19 @@
 // Scene builders shared by the tests: objects as a "main" scene would hold them. Call them inside
-// Levels.ExtendMain (they parent to Levels.GameplayRoot); each saved object gets a unique SavegameUniqueId.
+// Levels.ExtendMain (they parent to Levels.GameplayRoot); each saved object gets a SavegameUniqueId, unique
+// in its build and the same in a rebuild of the level (so a save loads back into it).
 using UnityEngine;
 using JaltaVan;
 using Player;
 
 public static class World
 {
-	static int s_NextId = 1000;
+	static int s_NextId;
+	static GameObject s_Root;
 
-	static GameObject Saved(string name, Vector3 position)
+	/// <summary>An object under GameplayRoot with its SavegameUniqueId.</summary>
+	public static GameObject Saved(string name, Vector3 position)
 	{
+		if (s_Root != Levels.GameplayRoot) { s_Root = Levels.GameplayRoot; s_NextId = 1000; }
 		GameObject go = Levels.Child(name, Levels.GameplayRoot.transform, position);
 		go.AddComponent<SavegameUniqueId>().uniqueId = s_NextId++;
 		return go;
