@@ -142,7 +142,8 @@ public class MendTests : VillageTest
 		};
 		Play();
 		Walk(-6f, 4f);
-		Assert.Equal(mayor.transform.position, talk.transform.position);
+		Assert.True(talk.transform.position.x < -2f); // it went with the Mayor (a frame behind him)
+		Assert.True((mayor.transform.position - talk.transform.position).magnitude < 0.5f);
 		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("[Error]"));
 	}
 }
