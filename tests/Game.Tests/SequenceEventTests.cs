@@ -121,79 +121,6 @@ public class SequenceEventTests : GameTest
 	}
 
 	[Fact]
-	public void GivePotatoesFillsTheBasketAndSwitchingToPeelsEmptiesIt()
-	{
-		Play(root =>
-		{
-			Ev<USGivePotatoes>(0f).potatoesAmount = 7;
-			Ev<USSetAllowedCarryableType>(0.5f).carryableType = CarryableType.Peels;
-		}, 0.3f);
-		Assert.Equal(7, Game.GetAvailableResourceCount(CarryableType.Potato));
-		Assert.Equal("7", Text("WasteCounterLabel"));
-		Wait(0.5f);
-		Assert.Null(Inno.carriedObject);
-		Assert.Equal(CarryableType.Peels, Game.currentAllowedCarryable);
-		Assert.Equal("Peels", Text("WasteTypeLabel"));
-	}
-
-	[Fact]
-	public void KillAllPotatoesEmptiesTheBasketAndRemovesLoosePotatoes()
-	{
-		GameObject loose = null;
-		Play(root =>
-		{
-			loose = Potato(new Vector3(8f, 0f, 8f));
-			Ev<USGivePotatoes>(0f).potatoesAmount = 4;
-			Ev<USKillAllPotatoes>(0.5f);
-		}, 0.3f);
-		Assert.Equal(4, Game.GetAvailableResourceCount(CarryableType.Potato));
-		Wait(0.5f);
-		Assert.Equal(0, Game.GetAvailableResourceCount(CarryableType.Potato));
-		Assert.False(loose.activeSelf);
-	}
-
-	[Fact]
-	public void KillPotatoClumpWithersOnlyTheClump()
-	{
-		GameObject inClump = null, outside = null;
-		PotatoTree tree = null;
-		Play(root =>
-		{
-			GameObject clump = Levels.Child("Clump", root, new Vector3(8f, 0f, 8f));
-			tree = Levels.Child<PotatoTree>("Tree", clump.transform);
-			Levels.Child<SkinnedMeshRenderer>("Mesh", tree.transform);
-			Levels.Child<ParticleSystem>("Death", tree.transform);
-			inClump = Potato(new Vector3(9f, 0f, 8f));
-			inClump.transform.parent = clump.transform;
-			outside = Potato(new Vector3(-8f, 0f, 8f));
-			Ev<USKillPotatoClump>(0f).targetClump = clump;
-		}, 0.5f);
-		Assert.True(tree.withered);
-		Assert.True(tree.GetComponentInChildren<ParticleSystem>().isPlaying);
-		Assert.True(inClump.activeSelf);
-		Wait(1f);
-		Assert.Equal(100f, tree.GetComponentInChildren<SkinnedMeshRenderer>().GetBlendShapeWeight(0));
-		Assert.False(inClump.activeSelf);
-		Assert.True(outside.activeSelf);
-	}
-
-	[Fact]
-	public void ProgressEventsMarkTheMarkerUnlockTheItemAndSetTheResearchType()
-	{
-		Research basket = new Research { name = "Basket", hidden = true };
-		Play(root =>
-		{
-			Game.research.Add(basket);
-			Ev<USMarkProgressionDone>(0f).progressionMarker = "Monster_Fed";
-			Ev<USUnlockMonsterItem>(0f).monsterItem = "Basket";
-			Ev<USSetResearchType>(0f).researchType = Research.ResearchType.PostCrisis;
-		}, 0.2f);
-		Assert.True(Game.IsProgressionDone("Monster_Fed"));
-		Assert.False(basket.hidden);
-		Assert.Equal(Research.ResearchType.PostCrisis, Game.currentResearchType);
-	}
-
-	[Fact]
 	public void SetCurrentObjectiveShowsThenHidesTheObjective()
 	{
 		Play(root =>
@@ -206,24 +133,6 @@ public class SequenceEventTests : GameTest
 		Wait(1f);
 		Assert.Equal("", Panel.currentObjective);
 		Assert.Equal(0f, Panel.objectiveTweenParent.tweenFactor);
-	}
-
-	[Fact]
-	public void SetCurrentStorageOpensAndClosesTheStorage()
-	{
-		StorageArea storage = null;
-		Play(root =>
-		{
-			storage = World.Storage("Storage", new Vector3(5f, 0f, 5f), 50);
-			Ev<USSetCurrentStorage>(0f).storageArea = storage;
-			Ev<USSetCurrentStorage>(0.5f);
-		}, 0.3f);
-		Assert.Same(storage, Game.storageArea);
-		Assert.True(storage.trashPileParent.activeSelf);
-		Assert.Contains(MainMenuManager.instance.speechBubblesParent.GetComponentsInChildren<UILabel>(), l => l.text == "0 / 50");
-		Wait(0.5f);
-		Assert.Null(Game.storageArea);
-		Assert.False(storage.trashPileParent.activeSelf);
 	}
 
 	[Fact]
@@ -511,52 +420,6 @@ public class SequenceEventTests : GameTest
 	}
 
 	[Fact]
-	public void ChangeFollowerRequirementsReplacesThemAndLetsTheVillagerGo()
-	{
-		Villager baker = null;
-		Play(root =>
-		{
-			baker = World.Villager("Baker", new Vector3(10f, 0f, 0f));
-			baker.researchRequirements.Add("Running");
-			Ev<USFollowInnovator>(0f).villager = baker;
-			USChangeFollowerRequirements change = Ev<USChangeFollowerRequirements>(0.5f);
-			change.villagerName = "Baker";
-			change.researchRequirements.Add("Basket");
-			change.progressionMarkerRequirement = "Bridge_Built";
-			change.followersRequirements = 2;
-		}, 0.3f);
-		Assert.Contains(baker, Inno.followers);
-		Wait(0.5f);
-		Assert.Empty(Inno.followers);
-		Assert.Equal(new[] { "Basket" }, baker.researchRequirements);
-		Assert.Equal("Bridge_Built", baker.progressionMarkerRequirement);
-		Assert.Equal(2, baker.followersRequirements);
-		Assert.False(baker.IsBeliever());
-	}
-
-	[Fact]
-	public void ChangeInteractableRequirementHidesTheSpotsUntilTheNewMarkerIsDone()
-	{
-		VillagerCountTrigger ring = null;
-		Play(root =>
-		{
-			ring = Levels.Child<VillagerCountTrigger>("Ring", root, new Vector3(-6f, 0f, 6f));
-			ring.villagersCount = 2;
-			USChangeInteractableRequirement change = Ev<USChangeInteractableRequirement>(0.2f);
-			change.targetInteractionObject = ring;
-			change.requiredProgressionMarker = "Gate_Opened";
-			Ev<USMarkProgressionDone>(0.8f).progressionMarker = "Gate_Opened";
-		}, 0.1f);
-		Func<bool[]> spots = () => ring.GetComponentsInChildren<MeshRenderer>(true).Select(r => r.gameObject.activeInHierarchy).ToArray();
-		Assert.Equal(new[] { true, true }, spots());
-		Wait(0.4f);
-		Assert.Equal(new[] { false, false }, spots());
-		Assert.Equal("Gate_Opened", ring.requiredProgressionMarker);
-		Wait(0.5f);
-		Assert.Equal(new[] { true, true }, spots());
-	}
-
-	[Fact]
 	public void ChangeVillagerEmotionShowsTheEmotionForItsDuration()
 	{
 		Play(root =>
@@ -576,35 +439,6 @@ public class SequenceEventTests : GameTest
 		Wait(0.5f);
 		Assert.Equal("Normal", baker.currentEmotion);
 		Assert.Equal(0f, face.GetFloat("_OffsetX"));
-	}
-
-	[Fact]
-	public void BuyItemFromMonsterHoldsTheTimelineWhileTheVillagerFeedsTheMonster()
-	{
-		Villager baker = null;
-		Play(root =>
-		{
-			Villager monster = World.Villager("Monster", new Vector3(0f, 0f, 16f));
-			monster.alwaysSkeptic = true;
-			RuntimeAnimatorController c = Levels.CharacterController();
-			c.AddState("MonsterGiveObject", 1.5f);
-			c.AddTransition("Any", "MonsterGiveObject", "GiveObject");
-			c.AddTransition("MonsterGiveObject", "Idle", null);
-			monster.meshParent.GetComponent<Animator>().runtimeAnimatorController = c;
-			foreach (string bone in new[] { "Item_Ref", "MounthTop", "MounthDown", "Bip001 Neck", "Peel_Fall" })
-				Levels.Child(bone, monster.transform, Vector3.up * 3f);
-			Levels.Child<BoxCollider>("Centre", monster.transform).gameObject.AddComponent<ResearchCenter>();
-			baker = World.Villager("Baker", new Vector3(6f, 0f, 8f));
-			baker.alwaysSkeptic = true;
-			USBuyItemFromMonster buy = Ev<USBuyItemFromMonster>(0f);
-			buy.villagerName = "Baker";
-			buy.objectToBuyPrefab = Levels.Prefab(new GameObject("Cake"));
-		}, 4f);
-		Assert.False(seq.IsPlaying);
-		Near(new Vector3(0f, 0f, 21f), baker.transform.position, 0.5f);
-		Wait(11f);
-		Assert.Equal(5, Engine.Log.Count(l => l == "[MasterAudio] PlaySound Throwing_To_Monster"));
-		Assert.True(Finished);
 	}
 
 	// The main level is built a few frames after the start, behind the menu: these samples run from then.

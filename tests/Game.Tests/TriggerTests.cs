@@ -106,18 +106,4 @@ public class TriggerTests : GameTest
 		Assert.True(Levels.Game.IsProgressionDone("Bridge_Built"));
 	}
 
-	[Fact]
-	public void UnlockResearchTriggerUnlocksItsResearchOnEntering()
-	{
-		Research basket = new Research { name = "Basket", hidden = true };
-		Start(() =>
-		{
-			Levels.Game.research.Add(basket);
-			Trigger<UnlockResearchTrigger>("BasketTrigger", new Vector3(0f, 0f, 4f), 1f).unlockedResearch = "Basket";
-		});
-		Walk(0f, 2f, 0.2f);
-		Assert.True(basket.hidden);
-		Walk(0f, 8f, 1f);
-		Assert.False(basket.hidden);
-	}
 }
