@@ -105,6 +105,7 @@ namespace Player
 		static void BuildMenu()
 		{
 			GameObject root = new GameObject("MenuManager");
+			root.transform.position = new Vector3(0f, -1000f, 0f); // the UI lies away from the world: world rays must not hit its colliders
 			Transform panels = Child("Panels", root.transform).transform;
 			GameObject bubbles = Child("SpeechBubbles", root.transform);
 
