@@ -267,4 +267,57 @@ public class HelperScriptTests : GameTest
 		Wait(0f);
 		Assert.True(tween.enabled);
 	}
+
+	/// <summary>World.Villager's villager, as the subclass T.</summary>
+	static T Villager<T>(string in_name, Vector3 in_pos) where T : Villager
+	{
+		Villager plain = World.Villager(in_name, in_pos);
+		T villager = plain.gameObject.AddComponent<T>();
+		villager.villagerName = in_name;
+		villager.meshParent = plain.meshParent;
+		UnityEngine.Object.DestroyImmediate(plain);
+		return villager;
+	}
+
+	[Fact]
+	public void MonsterFatnessFollowsItsCyclerAndTheTankShowsOnlyWhileWelding()
+	{
+		Monster monster = null;
+		Patenteuse welder = null;
+		Load(root =>
+		{
+			monster = Villager<Monster>("Monster", new Vector3(30f, 0f, 30f));
+			BlendShapeCycler cycler = Make<BlendShapeCycler>("Body", monster.transform);
+			cycler.gameObject.AddComponent<SkinnedMeshRenderer>();
+			cycler.transitionDuration = 4f;
+			welder = Villager<Patenteuse>("Patenteuse", new Vector3(-30f, 0f, 30f));
+			Levels.Child("tank_", welder.meshParent);
+			welder.boneScales.Add(new Character.BoneScale { targetBoneName = "tank_", targetScale = Vector3.zero });
+			RuntimeAnimatorController c = welder.GetComponentInChildren<Animator>().runtimeAnimatorController;
+			c.AddState("PatenteuseWeld", 1f);
+			c.AddTransition("Any", "PatenteuseWeld", "Weld");
+			c.AddTransition("PatenteuseWeld", "Idle", null);
+		});
+		Animator fat = monster.GetComponentInChildren<Animator>();
+		SkinnedMeshRenderer body = monster.GetComponentInChildren<SkinnedMeshRenderer>();
+		float start = body.GetBlendShapeWeight(0);
+		Assert.Equal(start, fat.GetFloat("Fatness"), 2f);
+		Wait(1.5f);
+		Assert.Equal(start + 37.5f, body.GetBlendShapeWeight(0), 1f);
+		Assert.Equal(start + 37.5f, fat.GetFloat("Fatness"), 2f);
+		Wait(2f);
+		Assert.Equal(112.5f - start, fat.GetFloat("Fatness"), 2f);
+
+		Animator anim = welder.GetComponentInChildren<Animator>();
+		Transform tank = welder.meshParent.Find("tank_");
+		Assert.Equal(Vector3.zero, tank.localScale);
+		foreach (string trigger in new[] { "Weld", "FlailArms" })
+		{
+			anim.SetTrigger(trigger);
+			Wait(0.2f);
+			Assert.Equal(Vector3.one, tank.localScale);
+			Wait(1f);
+			Assert.Equal(Vector3.zero, tank.localScale);
+		}
+	}
 }
