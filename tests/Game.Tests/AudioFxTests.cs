@@ -235,4 +235,80 @@ public class AudioFxTests : GameTest
 		Assert.All(puff, p => Assert.False(p.enableEmission));
 		Assert.All(sparkles, p => Assert.True(p.enableEmission));
 	}
+
+	Material face;
+
+	Villager Mayor()
+	{
+		Villager mayor = World.Villager("Mayor", new Vector3(0f, 0f, 12f));
+		mayor.alwaysSkeptic = true;
+		face = Face(mayor);
+		return mayor;
+	}
+
+	[Fact]
+	public void EmotionsSetTheFaceOffsetsOfThatCharacterOnlyAndAnUnknownOneWarnsOnce()
+	{
+		Villager mayor = null;
+		Play(root => mayor = Mayor());
+		Assert.Equal(new Vector2(0f, 0.5f), Offsets(mayor));
+		mayor.wantedEmotion = "Joy";
+		Wait(0f);
+		Assert.Equal(new Vector2(0.25f, 0.5f), Offsets(mayor));
+		Assert.Equal(0f, face.GetFloat("_OffsetY"));
+		mayor.wantedEmotion = "Angry";
+		Wait(0.2f);
+		Assert.Equal(new Vector2(0.25f, 0.5f), Offsets(mayor));
+		Assert.Equal("Joy", mayor.wantedEmotion);
+		Assert.Single(Engine.Log, l => l == "[Warning] Emotion [Angry] is not available for Mayor");
+	}
+
+	[Fact]
+	public void ConversationPolishSetsTheSpeakersAnimationEmotionFxAndSoundAndUndoesThem()
+	{
+		Villager mayor = null;
+		USSequencer talk = null;
+		Play(root =>
+		{
+			mayor = Mayor();
+			Levels.Child("Head", mayor.meshParent);
+			Fx(mayor, "Head", "Sparkles");
+			Game.buttonPromptShortDelay = Game.buttonPromptLongDelay = 0.1f;
+			talk = World.Sequence("Talk", 2f);
+			foreach (float at in new[] { 0f, 0.1f })
+			{
+				USShowSpeechBubble say = Levels.Event<USShowSpeechBubble>(talk.transform, at, at == 0f ? -1f : 0.5f);
+				say.villagerName = "Mayor";
+				say.speechText = "Speech_Mayor_01";
+				say.pauseForUserInput = at == 0f;
+			}
+		});
+		Animator anim = mayor.GetComponentInChildren<Animator>();
+		Func<string> state = () => anim.GetCurrentAnimatorStateInfo(0).IsName("ChipJoy") ? "Joy" : anim.GetCurrentAnimatorStateInfo(0).IsName("Idle") ? "Idle" : "?";
+		talk.Play();
+		Wait(0.2f);
+		Assert.Equal("Joy", state());
+		Assert.Equal(0.25f, Offsets(mayor).x);
+		Assert.Empty(Emitters(mayor, "Head"));
+		// Speech_Mayor_02: a normal face, the Sparkles and a voice.
+		Program.Command("press FullscreenInput");
+		Assert.Equal(0f, Offsets(mayor).x);
+		Assert.Equal(1, Heard("Happy_Voice_Gift"));
+		Assert.All(Emitters(mayor, "Head"), p => Assert.True(p.enableEmission));
+		// Speech_Mayor_03 has no polish: the Sparkles stop.
+		Wait(0.2f);
+		Program.Command("press FullscreenInput");
+		Assert.Equal(2, Emitters(mayor, "Head").Length);
+		Assert.All(Emitters(mayor, "Head"), p => Assert.False(p.enableEmission));
+		Wait(0.2f);
+		Program.Command("press FullscreenInput");
+		// The timed bubble's Joy is undone at its end, before the animation would end by itself.
+		Wait(0.3f);
+		Assert.True(talk.IsPlaying);
+		Assert.Equal("Joy", state());
+		Assert.Equal(0.25f, Offsets(mayor).x);
+		Wait(0.4f);
+		Assert.Equal("Idle", state());
+		Assert.Equal(0f, Offsets(mayor).x);
+	}
 }
