@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.AnimationCurve and UnityEngine.Keyframe (engine replacement; Hermite evaluation between keys, clamped outside).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,6 +1,5 @@
 // Stand-in for NGUI's ByteReader and BetterList<T> (NGUI replacement): CSV reading over UTF-8 text.
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>Growable list with a public size field, as NGUI's BetterList.</summary>
 public class BetterList<T>

@@ -109,7 +109,7 @@ public class UITexture : UIWidget
 	}
 }
 
-/// <summary>Groups widgets: alpha multiplies its widgets' alpha, depth orders panels, and a clip region bounds scroll views.</summary>
+/// <summary>Groups widgets: an alpha, a depth that orders panels, and a clip region that bounds scroll views.</summary>
 public class UIPanel : UIRect
 {
 	public enum Clipping { None, SoftClip }
