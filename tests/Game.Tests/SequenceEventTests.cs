@@ -1,4 +1,4 @@
-// Issue 14: every cutscene event, played through a sequence in the main level, and the sequencer's sample scripts.
+// The cutscene events, each played through a sequence in the main level (those a job test elsewhere plays are tested there), and the sequencer's sample scripts.
 using System;
 using System.Linq;
 using UnityEngine;
