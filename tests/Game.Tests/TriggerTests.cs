@@ -1,4 +1,4 @@
-// Issue 14: the triggers that play cutscenes, mark progression and unlock research when the innovator enters.
+// The triggers that play cutscenes and mark progression when the innovator enters (UnlockResearchTrigger is tested with the shop).
 using System;
 using System.Linq;
 using UnityEngine;
