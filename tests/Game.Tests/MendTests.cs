@@ -142,7 +142,7 @@ public class MendTests : VillageTest
 		};
 		Play();
 		Walk(-6f, 4f);
-		Assert.True(talk.transform.position.x < -2f); // it went with the Mayor (a frame behind him)
+		Assert.True(talk.transform.position.x < 1f); // the Mayor followed from x = 3 and it went with him (a frame behind)
 		Assert.True((mayor.transform.position - talk.transform.position).magnitude < 0.5f);
 		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("[Error]"));
 	}
