@@ -197,6 +197,7 @@ public abstract class Character : MonoBehaviour {
             pickupTargetWaste = false;
           }
           otherSingleWaste.quantity += quantityConsumed;
+          UpdateBasketStateFromCarryCount();
         }
       } else if ( in_allowTrashPile )  {
         if ( in_other.GetComponent<WastePile>() != null ) {
@@ -211,6 +212,7 @@ public abstract class Character : MonoBehaviour {
               targetWastePile = wastePile;
             } else {
               otherSingleWaste.quantity += quantityConsumed;
+              UpdateBasketStateFromCarryCount();
             }
           }
         }

@@ -397,6 +397,7 @@ public class GameManager: MonoBehaviour
 		if(innovator.carriedObject != null)
 		{
 			innovator.carriedObject.GetComponent<SingleWaste>().DestroyCarryable();
+			innovator.SetBasketState(Character.BasketStates.BasketEmpty);
 		}
 	}
 	
@@ -1010,6 +1011,7 @@ public class GameManager: MonoBehaviour
 		while(objective != "StoppedBussesEnd")//stopped busses
 		{
 			MasterAudio.StopBus(objective);
+			stoppedBusses.Add(objective);
 			
 			objective = in_reader.ReadLine().Trim();
 		}

@@ -554,6 +554,7 @@ public class Villager : Character {
                 liveBridge = null;
                 myTransform.rotation = Quaternion.identity;
                 agent.enabled = true;
+                collider.enabled = true;
                 placedOnBridge = false;
                 OnTaskDone();
                 break;
@@ -645,7 +646,7 @@ public class Villager : Character {
                     {
                         targetObject = assignedWastePile.gameObject;
                     }
-                    if (currentTaskObject != targetObject)
+                    if (targetObject != null && currentTaskObject != targetObject)
                     {
                         updateDestination = true;
                         currentTaskObject = targetObject;

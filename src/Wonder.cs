@@ -49,6 +49,7 @@ public class Wonder : VillagerInteraction
 			initialized = true;
 			agent = GetComponent<NavMeshAgent>();
 			obstacle = GetComponent<NavMeshObstacle>();
+			preCarryOffset = objectToOffset.transform.localPosition.y;
 		}
 	}
 
@@ -56,7 +57,6 @@ public class Wonder : VillagerInteraction
 	{
 		// Load may run before Start, so agent and obstacle are fetched from both places.
 		Initialize();	// Called from Load if we're starting from a savegame, otherwise called here
-		preCarryOffset = objectToOffset.transform.localPosition.y;
 
 		// Set up villager spots
 		for( int i=0; i < villagersCount; ++i )
