@@ -2,13 +2,14 @@
 // runs frames at a fixed 1/30 s, turns typed commands into input and prints every engine log line.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 namespace Player
 {
 	public static class Program
 	{
-		const string Help = "commands: wait <s> | press <name> | slide <name> <0..1> | key <KeyCode> | hold <x> <z> <s> | tap <x> <z> | quit";
+		const string Help = "commands: wait <s> | press <name> [n] | slide <name> <0..1> | key <KeyCode> | hold <x> <z> <s> | tap <x> <z> | quit";
 
 		public static int Main(string[] args)
 		{
@@ -64,13 +65,16 @@ namespace Player
 				}
 				case "press":
 				{
-					GameObject go = GameObject.Find(c[1]);
-					if (go == null) return "no active object named " + c[1];
+					// The n-th active object of that name (1 = the first), in creation order, which is the order a grid lays
+					// out the children added to it.
+					int nth = c.Length > 2 ? int.Parse(c[2], CultureInfo.InvariantCulture) : 1;
+					GameObject go = nth == 1 ? GameObject.Find(c[1]) : UnityEngine.Object.FindObjectsOfType<GameObject>().Where(o => o.name == c[1]).ElementAtOrDefault(nth - 1);
+					if (go == null) return "no active object named " + c[1] + (nth > 1 ? " number " + nth : "");
 					UILabel label = go.GetComponentInChildren<UILabel>();
 					string text = label != null && !string.IsNullOrEmpty(label.text) ? " \"" + label.text + "\"" : "";
 					go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 					Frames(1);
-					return "clicked " + c[1] + text;
+					return "clicked " + string.Join(" ", c.Skip(1)) + text;
 				}
 				case "slide":
 				{

@@ -73,9 +73,10 @@ public class AudioFxTests : GameTest
 	[Fact]
 	public void GameStartPlaysTheDefaultPlaylistAndAnalyticsRunsOncePerRun()
 	{
-		// A new run: the once-per-run flags are static.
+		// A new run: the once-per-run flags and the analytics queue are static.
 		foreach (string flag in new[] { "GASessionStarted", "firstActionDone" })
 			typeof(GameManager).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		((System.Collections.IList)typeof(GoogleAnalyticsV3).GetField("hits", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Application.LoadLevel(0);
 		while (Game == null || Game.googleAnalyticsGlobal.QueuedHits.Count == 0) Program.Frames(1);
 		Func<string> hits = () => string.Join("|", Game.googleAnalyticsGlobal.QueuedHits);
@@ -94,7 +95,8 @@ public class AudioFxTests : GameTest
 		Assert.Equal(3, Game.googleAnalyticsGlobal.QueuedHits.Count);
 		Assert.Equal("event category=Production interactive action=/interactif/jaimelespatates/user_begin value=0 cd2=en cd3=jaimelespatates", hits().Split('|')[2]);
 
-		// A level reload (as clearing the save does) starts the playlist again at full volume, but no new session.
+		// A level reload (as clearing the save does) starts the playlist again at full volume, but no new session;
+		// the queued hits are kept.
 		MasterAudio.StartPlaylist("Act_04_Monster");
 		MasterAudio.FadePlaylistToVolume(0f, 0f);
 		Application.LoadLevel(0);
@@ -102,16 +104,17 @@ public class AudioFxTests : GameTest
 		Assert.Equal("Act_03_Waiting", MasterAudio.CurrentPlaylistName);
 		Assert.Equal(1f, MasterAudio.PlaylistVolume);
 		Program.Command("press OptionsButton");
-		Assert.Empty(Game.googleAnalyticsGlobal.QueuedHits);
+		Assert.Equal(3, Game.googleAnalyticsGlobal.QueuedHits.Count);
 
-		// Back on the main menu quits: the session ends and the hits are sent.
+		// Back on the main menu quits: the session ends and the hits of both games are sent.
 		Program.Command("press CloseButton");
 		Program.Command("key Escape");
 		Assert.True(Engine.QuitRequested);
-		int sent = Engine.Log.IndexOf("[Analytics] dispatch 2 hit(s)");
+		int sent = Engine.Log.IndexOf("[Analytics] dispatch 5 hit(s)");
 		Assert.True(sent >= 0);
-		Assert.Equal("[Analytics] hit session end", Engine.Log[sent + 1]);
-		Assert.Equal("[Analytics] hit event category=Google Analytics action=Auto Instrumentation label=Game End value=0", Engine.Log[sent + 2]);
+		Assert.Equal("[Analytics] hit session start", Engine.Log[sent + 1]);
+		Assert.Equal("[Analytics] hit session end", Engine.Log[sent + 4]);
+		Assert.Equal("[Analytics] hit event category=Google Analytics action=Auto Instrumentation label=Game End value=0", Engine.Log[sent + 5]);
 	}
 
 	[Fact]

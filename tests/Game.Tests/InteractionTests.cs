@@ -238,6 +238,7 @@ public class InteractionTests : GameTest
 		Assert.Empty(bridge.villagers);
 		Assert.All(new[] { ana, bob }, v => Assert.InRange(Flat(v.transform.position, new Vector3(-3f, 0f, 0f)), 0f, 0.5f));
 		Assert.All(new[] { ana, bob }, v => Assert.False(v.placedOnBridge));
+		Assert.All(new[] { ana, bob }, v => Assert.True(v.collider.enabled));
 		Assert.Equal(2, Followers);
 		Wait(0.1f);
 		Assert.True(bridge.bridgeClosedObject.activeSelf);

@@ -8,7 +8,7 @@ using static Player.Levels;
 public class SaveTests : GameTest
 {
 	// The objects of the last "main" build (one of each saved kind).
-	DestructibleObject obstacle; Wonder wonder; GameObject switched, potato; WastePile pile; Villager villager; Monster monster;
+	DestructibleObject obstacle; Wonder wonder, reward; GameObject switched, potato; WastePile pile; Villager villager; Monster monster;
 	TriggerSequence trigger; USSequencer loop; StorageArea storage; PotatoTree tree; Gate gate;
 
 	static T Saved<T>(string name, Transform root, int id, Vector3 pos) where T : Component
@@ -52,6 +52,13 @@ public class SaveTests : GameTest
 		wonder.gameObject.AddComponent<BoxCollider>();
 		wonder.gameObject.AddComponent<NavMeshAgent>().enabled = false;
 		wonder.gameObject.AddComponent<NavMeshObstacle>();
+
+		// A research's wonder, inactive when the save loads, placed, its model resting 0.5 up.
+		reward = Saved<Wonder>("Reward", root, 15, new Vector3(-20f, 0f, -10f));
+		reward.objectToOffset = Child("Mesh", reward.transform, new Vector3(0f, 0.5f, 0f));
+		reward.targetDestination = reward.transform;
+		reward.gameObject.AddComponent<BoxCollider>();
+		Game.research[0].objectsToSetActive.Add(reward.gameObject);
 
 		switched = Saved<BoxCollider>("Bridge", root, 4, new Vector3(0f, 0f, -10f)).gameObject;
 		Game.GetComponent<SaveGameManager>().objectsActivation.Add(switched);
@@ -128,6 +135,7 @@ public class SaveTests : GameTest
 		monster.GetComponentInChildren<Animator>().SetTrigger("FallDown");
 		monster.GetComponentInChildren<BlendShapeCycler>().currentBlendPercentage = 40f;
 		Game.DoResearch("Basket", false);
+		reward.wonderPlaced = true;
 		loop.Play();
 		Wait(0.2f);
 		savedAt = Levels.Innovator.transform.position;
@@ -182,6 +190,8 @@ public class SaveTests : GameTest
 		Assert.Equal("Objective_FeedMonster", MainMenuManager.instance.GetPanel<GamePanel>().currentObjective);
 		Assert.Equal("Act_04_Monster", MasterAudio.CurrentPlaylistName);
 		Assert.Contains("Ambiance", MasterAudio.StoppedBuses);
+		Assert.Contains("Ambiance", Game.stoppedBusses);
+		Assert.Equal(0.5f, reward.objectToOffset.transform.localPosition.y);
 		Assert.Equal(savedAt, Levels.Innovator.transform.position);
 	}
 

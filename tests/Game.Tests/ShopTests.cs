@@ -149,7 +149,7 @@ public class ShopTests : GameTest
 		Items[2].SendMessage("OnClick");
 		Assert.Equal(2, Heard("UI_Monster_Not_Available"));
 		Assert.Same(Panel, MainMenuManager.instance.currentPanel);
-		Items[1].SendMessage("OnClick");
+		Assert.StartsWith("clicked ResearchItem 2", Program.Command("press ResearchItem 2"));
 		Assert.Equal(1, Heard("UI_Monster_Buy"));
 		Assert.True(running.researched);
 		Program.Frames(1);

@@ -179,6 +179,7 @@ public class VillagerTests : VillageTest
 		Program.Command("tap 0 -6");
 		Wait(15f);
 		Assert.Equal(50, storage.wasteCount);
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("[Error]"));
 		Assert.Equal(2, Me.followers.Count);
 	}
 
@@ -203,6 +204,7 @@ public class VillagerTests : VillageTest
 		Assert.Equal("Panier_state002", Basket());
 		Walk(8f, 0f);
 		Assert.Equal(1000, Carried());
+		Assert.Equal("Panier_state003", Basket());
 		Assert.Equal(800, potatoes.wasteCount);
 
 		Cue<USSetAllowedCarryableType>(e => e.carryableType = CarryableType.Peels);
@@ -283,6 +285,7 @@ public class VillagerTests : VillageTest
 		Cue<USGivePotatoes>(e => e.potatoesAmount = 50);
 		Cue<USSetAllowedCarryableType>(e => e.carryableType = CarryableType.Peels);
 		Assert.Null(Me.carriedObject);
+		Assert.Equal("empty", Basket());
 		Assert.Equal(0, Game.GetAvailableResourceCount(CarryableType.Potato));
 	}
 

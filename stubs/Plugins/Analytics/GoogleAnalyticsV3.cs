@@ -50,9 +50,10 @@ public class AnalyticsHit
 
 public class GoogleAnalyticsV3 : MonoBehaviour
 {
-	[System.NonSerialized] readonly List<AnalyticsHit> hits = new List<AnalyticsHit>();
+	// The service queues hits for the whole process, so a level reload that destroys this component loses none.
+	static readonly List<AnalyticsHit> hits = new List<AnalyticsHit>();
 
-	/// <summary>Hits queued since the last DispatchHits.</summary>
+	/// <summary>Hits queued in this process since the last DispatchHits.</summary>
 	public IList<AnalyticsHit> QueuedHits { get { return hits.AsReadOnly(); } }
 
 	public void StartSession() { Queue("session start", null); }
