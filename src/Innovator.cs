@@ -406,8 +406,9 @@ public class Innovator : Character
             // the way the wonder moves.
             if( reachedWonderCarryPoint ) {
                 playerMovement.navAgent.Warp( wonderTarget.GetDestination( this ) );
-                // A zero wonder velocity gives a zero look direction.
-                RotateTo( wonderTarget.agent.velocity );
+                // While the wonder stands still the leader keeps its facing.
+                if( wonderTarget.agent.velocity != Vector3.zero )
+                    RotateTo( wonderTarget.agent.velocity );
                 return;
             }
             float distance = Solvino.MathUtil.ZeroY( ( wonderTarget.GetDestination( this ) - myTransform.position ) ).magnitude;

@@ -28,9 +28,9 @@ public class LiveBridge : VillagerInteraction
     }
 
     public override Vector3 GetDestinationForIndex( int in_index ) {
-        // Even spacing from spotA to spotB. Example: 3 villagers give fractions 0, 0.5 and 1. With
-        // villagersCount of 1 this divides by zero.
-        return spotA.position + ( ( float ) in_index / ( villagersCount - 1 ) ) * ( spotB.position - spotA.position );
+        // Even spacing from spotA to spotB. Example: 3 villagers give fractions 0, 0.5 and 1. A
+        // single villager stands at spotA.
+        return spotA.position + ( ( float ) in_index / Mathf.Max( 1, villagersCount - 1 ) ) * ( spotB.position - spotA.position );
     }
 
     /// <summary>

@@ -68,12 +68,15 @@ public class VFXAttachment {
             for( int i = 0; i < emitterInstances.Length; ++i ) {
                 emitterInstances[i].Clear();
                 emitterInstances[i].enableEmission = false;
-                // Clears the array slots but keeps the array, so the next SetActive goes to its
-                // enabling loop with null entries.
+                // The emitters were moved under the parent, so destroying the root alone would
+                // leave them behind.
+                GameObject.Destroy( emitterInstances[i].gameObject );
                 emitterInstances[i] = null;
             }
             GameObject.Destroy( particlesRoot );
             particlesRoot = null;
+            // The next SetActive makes the emitters anew.
+            emitterInstances = null;
         }
         this.isActive = false;
     }

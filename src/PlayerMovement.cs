@@ -59,7 +59,7 @@ public class PlayerMovement : MonoBehaviour
 		}
 		navAgent.SetDestination(in_destination);
 		// Seeds the agent with last frame's movement so that the walk does not start from a stop.
-		navAgent.velocity = myTransform.position - lastPosition;
+		navAgent.velocity = (myTransform.position - lastPosition) / Time.deltaTime;
 		doingAutomaticMovement = true;
 		automaticDestination = in_destination;
 	}

@@ -22,11 +22,11 @@ public class ShowObjectIfObstructed : MonoBehaviour
 
 		if (Camera.main != null)
 		{
-			// The ray is cast from the camera through the target's screen position, so any solid
-			// hit between reveals it.
+			// The ray is cast from the camera through the target's screen position and ends at the
+			// target, so any solid hit between reveals it.
 			Ray ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(targetObject.transform.position));
 
-			RaycastHit[] hits = Physics.RaycastAll(ray);
+			RaycastHit[] hits = Physics.RaycastAll(ray, Vector3.Distance(ray.origin, targetObject.transform.position));
 
 			foreach (RaycastHit item in hits)
 			{

@@ -38,7 +38,7 @@ public class SpeechBubble : MonoBehaviour
 
 		if (showPrompt == true)
 		{
-			StartCoroutine(DelayedShowPrompt());
+			StartCoroutine("DelayedShowPrompt");
 		}
 	}
 
@@ -82,10 +82,11 @@ public class SpeechBubble : MonoBehaviour
 		localize.gameObject.SendMessage("OnLocalize");
 
 		buttonPromptParent.SetActive(false);
+		StopCoroutine("DelayedShowPrompt");
 		
 		if (showPrompt == true)
 		{
-			StartCoroutine(DelayedShowPrompt());
+			StartCoroutine("DelayedShowPrompt");
 		}
 	}
 	

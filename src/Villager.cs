@@ -804,6 +804,7 @@ public class Villager : Character {
                     partialPathBlockedTime += Time.deltaTime;
                     if (partialPathBlockedTime > 2f)
                     {
+                        partialPathBlockedTime = 0f;
                         if (state == VillagerState.MoveTo)
                         {
                             agent.Stop();
@@ -818,8 +819,11 @@ public class Villager : Character {
                         }
                     }
                 }
+                else
+                {
+                    partialPathBlockedTime = 0f;
+                }
             }
-            partialPathBlockedTime = 0f;
         }
 
         //Animating

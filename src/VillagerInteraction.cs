@@ -37,7 +37,7 @@ public abstract class VillagerInteraction : MonoBehaviour
 			// sound at startup.
 			if( !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
 			{
-				StartCoroutine( WaitForProgressionMarker() );
+				StartCoroutine( "WaitForProgressionMarker" );
 			}
 			else
 			{
@@ -55,7 +55,7 @@ public abstract class VillagerInteraction : MonoBehaviour
 		// Retrigger check if marker was changed. Also done in Start() so that this instance will work if it's been dynamically enabled
 		if( markerChanged && !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
 		{
-			StartCoroutine( WaitForProgressionMarker() );
+			StartCoroutine( "WaitForProgressionMarker" );
 		}
 	}
 
@@ -63,7 +63,6 @@ public abstract class VillagerInteraction : MonoBehaviour
 	{
 		requiredProgressionMarker = in_newMarker;
 		
-		StopCoroutine( WaitForProgressionMarker() );
 		if( !string.IsNullOrEmpty( requiredProgressionMarker ) )
 		{
 			// StartCoroutine would fail while the object is inactive; the flag defers the wait to
@@ -72,7 +71,8 @@ public abstract class VillagerInteraction : MonoBehaviour
 			{
 				if( !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
 				{
-					StartCoroutine( WaitForProgressionMarker() );
+					StopCoroutine( "WaitForProgressionMarker" );
+					StartCoroutine( "WaitForProgressionMarker" );
 				}
 			}
 			else
@@ -92,7 +92,7 @@ public abstract class VillagerInteraction : MonoBehaviour
 		markerChanged = false;
 		isWaitingForProgressionMarker = true;
 		SetSpotsActive(false, true);
-		// The marker is read each frame, so a wait still running after ChangeProgressionMarker waits for the new one.
+		// The marker is read each frame, so a wait still running after ChangeProgressionMarker to a done or empty marker ends.
 		while( !string.IsNullOrEmpty( requiredProgressionMarker.Trim() ) && !GameManager.Instance.IsProgressionDone( requiredProgressionMarker, true ) )
 		{
 			yield return null;

@@ -94,6 +94,7 @@ public class WasteScale : MonoBehaviour
 			}
 
 			scaleObject.SetActive(false);
+			scaleObject.transform.localScale = Vector3.zero;
 		}
 	}
 }

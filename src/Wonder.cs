@@ -127,7 +127,7 @@ public class Wonder : VillagerInteraction
 
 		if( obstacle != null )
 		{
-			obstacle.enabled = false;
+			obstacle.enabled = true;
 		}
 
 		// Reset carry offset

@@ -158,6 +158,7 @@ public class HelperScriptTests : GameTest
 			wall.AddComponent<BoxCollider>().size = 2f * Vector3.one;
 			wall.SetActive(false);
 			for (int i = 0; i < 3; ++i) decoys[i] = Make<BoxCollider>(i == 1 ? "Terrain" : "Decoy", root.transform).gameObject;
+			Make<BoxCollider>("Behind", root.transform);
 			decoys[0].collider.isTrigger = true;
 			decoys[2].layer = LayerMask.NameToLayer("WorldOnTop");
 		});
@@ -166,6 +167,7 @@ public class HelperScriptTests : GameTest
 		float far = Vector3.Dot(silhouette.transform.position - ray.origin, ray.direction);
 		for (int i = 0; i < 3; ++i) decoys[i].transform.position = ray.GetPoint(far * (0.2f + 0.2f * i));
 		wall.transform.position = ray.GetPoint(far * 0.8f);
+		GameObject.Find("Behind").transform.position = ray.GetPoint(far * 1.5f);
 		Wait(0.1f);
 		Assert.False(silhouette.activeSelf);
 

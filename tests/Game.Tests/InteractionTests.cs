@@ -105,6 +105,7 @@ public class InteractionTests : GameTest
 		Assert.Equal(2, Followers);
 		Wait(0.5f);
 		Assert.Equal(dropped, wonder.transform.position);
+		Assert.True(wonder.GetComponent<NavMeshObstacle>().enabled);
 		Assert.True(Levels.Innovator.IsPlayerControlled());
 
 		// Again, to the end: the carriers keep their ring spots on the way, and on arrival it is placed.
@@ -198,9 +199,11 @@ public class InteractionTests : GameTest
 	[Fact]
 	public void LiveBridgeIsMadeOfFollowersAndBrokenByATap()
 	{
-		LiveBridge bridge = null;
+		LiveBridge bridge = null, plank = null;
 		Load(root =>
 		{
+			plank = Interaction<LiveBridge>(root, new Vector3(6f, 0f, 6f), 1);
+			plank.spotA = plank.spotB = plank.transform;
 			bridge = Interaction<LiveBridge>(root, new Vector3(-6f, 0f, 0f), 2);
 			bridge.spotA = Levels.Child("SpotA", root, new Vector3(-5f, 0f, 0f)).transform;
 			bridge.spotB = Levels.Child("SpotB", root, new Vector3(-7f, 0f, 0f)).transform;
@@ -213,6 +216,7 @@ public class InteractionTests : GameTest
 			bridge.researchNeededToUse = "Rope";
 			Levels.Game.research.Add(new Research { name = "Rope" });
 		});
+		Assert.Equal(plank.transform.position, Spots(plank)[0].transform.position);
 		Program.Command("hold -3 0 0.4");
 		// Without the research a tap does nothing.
 		Tap(bridge);
@@ -318,6 +322,7 @@ public class InteractionTests : GameTest
 		Levels.Game.MarkProgressionDone("Monster_Fed");
 		Wait(0.1f);
 		Assert.True(shown());
+		Assert.Equal(sounds + 2, Sounds().Count(s => s == "UI_New_Objective"));
 		Tap(trigger);
 		Assert.Equal(2, trigger.villagers.Count);
 	}

@@ -338,6 +338,10 @@ public class SequenceEventTests : GameTest
 		Near(spot.position, Inno.transform.position);
 		Near(Vector3.back, Inno.transform.forward);
 		Assert.False(seq.IsPlaying);
+		// Held up on the way, the villager tries its path again after two seconds.
+		baker.agent.Stop();
+		Wait(2.5f);
+		Assert.Contains("[Warning] Retrying path because stopped along the way.", Engine.Log);
 		Wait(5f);
 		Near(far.position, baker.transform.position, 0.5f);
 		Near((Inno.transform.position - far.position).normalized, baker.transform.forward);

@@ -357,5 +357,9 @@ public class VillagerTests : VillageTest
 		Walk(0f, 8f);
 		Assert.Equal(0, pile.wasteCount);
 		Assert.False(pileMesh.activeSelf || pile.GetComponent<SphereCollider>().enabled || pile.GetComponent<NavMeshObstacle>().enabled);
+		// Filled again to the count it had before it emptied, its trigger is back and the innovator, still there, takes them.
+		pile.wasteCount = 10;
+		Wait(0.1f);
+		Assert.Equal(0, pile.wasteCount);
 	}
 }
