@@ -112,8 +112,8 @@ public class DestructibleObject : VillagerInteraction {
 
   /// <summary>
   /// Fills slots outward from the middle, alternating sides. For example, with a count of 3, the
-  /// indices 0, 1, 2 get virtual slots 1, 2, 0, which gives ratios 0.5, 1, 0. A count of 1 divides
-  /// by zero.
+  /// indices 0, 1, 2 get virtual slots 1, 2, 0, which gives ratios 0.5, 1, 0. A count of 1 gives
+  /// spotA.
   /// </summary>
   public override Vector3 GetDestinationForIndex( int in_index ) {
     var virtualIndex = 0;
@@ -125,7 +125,7 @@ public class DestructibleObject : VillagerInteraction {
     if ( villagersCount % 2 == 0 ) {
       virtualIndex--;
     }
-    var ratio = virtualIndex / (float)( villagersCount - 1 );
+    var ratio = virtualIndex / (float)Mathf.Max( 1, villagersCount - 1 );
     return spotA.position + ratio * ( spotB.position - spotA.position );
   }
 

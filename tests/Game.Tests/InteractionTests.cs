@@ -150,10 +150,12 @@ public class InteractionTests : GameTest
 	[Fact]
 	public void DestructibleObjectBreaksInStagesFasterWithMoreHands()
 	{
-		DestructibleObject obstacle = null;
+		DestructibleObject obstacle = null, stump = null;
 		ParticleSystem dust = null;
 		Load(root =>
 		{
+			stump = Interaction<DestructibleObject>(root, new Vector3(6f, 0f, -6f), 1);
+			stump.spotA = stump.spotB = stump.transform;
 			obstacle = Interaction<DestructibleObject>(root, new Vector3(0f, 0f, 6f), 3);
 			obstacle.spotA = Levels.Child("SpotA", root, new Vector3(-2f, 0f, 4.5f)).transform;
 			obstacle.spotB = Levels.Child("SpotB", root, new Vector3(2f, 0f, 4.5f)).transform;
@@ -163,6 +165,7 @@ public class InteractionTests : GameTest
 			obstacle.minTime = 2f;
 			obstacle.progressionMarkerToSetOnDestroyed = "Obstacle_Cleared";
 		});
+		Assert.Equal(stump.transform.position, Spots(stump)[0].transform.position);
 		// A tap sends the innovator and both followers; a second tap cancels everyone.
 		Tap(obstacle);
 		Wait(0.5f);
