@@ -182,8 +182,11 @@ public class MainMenuManager : MonoBehaviour
 		}
 		
 		// The device language is stored so a later change can be spotted; an explicit saved choice
-		// only wins while the device setting is unchanged.
+		// only wins while the device setting is unchanged. It is taken by its native name, the form the
+		// languages list holds.
 		string systemLanguage = Application.systemLanguage.ToString();
+		if(nativeLanguageNames.ContainsKey(systemLanguage))
+			systemLanguage = nativeLanguageNames[systemLanguage];
 		string lastSystemLanguage = PlayerPrefs.GetString("LastSystemLanguage", string.Empty);
 		string savedLanguage = PlayerPrefs.GetString("Language", string.Empty);
 		
@@ -444,6 +447,9 @@ public class MainMenuManager : MonoBehaviour
 	#region Debug
 	
 	public List<string> languages = new List<string>();
+	
+	// Native names of the device languages whose English names differ from them.
+	private static Dictionary<string, string> nativeLanguageNames = new Dictionary<string, string>() { { "French", "Français" }, { "Portuguese", "Português" }, { "German", "Deutsch" }, { "Italian", "Italiano" } };
 
 	private class DebugString
 	{

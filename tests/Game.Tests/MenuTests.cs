@@ -166,6 +166,15 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void FirstLaunchTakesTheDeviceLanguageByItsNativeName()
+	{
+		System.Environment.SetEnvironmentVariable("SYSTEM_LANGUAGE", "French");
+		try { StartToMainMenu(); }
+		finally { System.Environment.SetEnvironmentVariable("SYSTEM_LANGUAGE", null); }
+		Assert.Equal("Français", Localization.language);
+	}
+
+	[Fact]
 	public void ClearSaveAsksFirstThenDeletesTheSaveAndRestarts()
 	{
 		StartAndSave();
