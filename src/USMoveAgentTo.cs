@@ -69,12 +69,9 @@ public class USMoveAgentTo : USSetCharacterRotation
 			villager.MoveTo(destination.position);
 		}
 
-		// Arrival rotation needs the coroutine even without a pause, because the rotation is
-		// applied only on arrival.
-		if (pauseSequenceUntilArrival || useArrivalRotation)
-		{
-			StartCoroutine(WaitForArrival());
-		}
+		// The coroutine runs even without a pause or arrival rotation, because USMultiMoveAgentTo
+		// reads waitingForArrival to tell when this mover has arrived.
+		StartCoroutine(WaitForArrival());
 	}
 
 	IEnumerator WaitForArrival()

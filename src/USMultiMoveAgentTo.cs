@@ -108,8 +108,7 @@ public class USMultiMoveAgentTo : USEventBase
 
 		bool allArrived = false;
 
-		// A child started without a coroutine, because it has neither pause nor arrival rotation,
-		// never sets waitingForArrival and so counts as arrived straight away.
+		// Every child runs its arrival coroutine, so waitingForArrival stays set until it has arrived.
 		while (!allArrived)
 		{
 			yield return null;

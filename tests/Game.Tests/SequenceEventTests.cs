@@ -345,6 +345,21 @@ public class SequenceEventTests : GameTest
 	}
 
 	[Fact]
+	public void MultiMoveAgentToWaitsForAnAgentWithoutArrivalRotation()
+	{
+		Villager baker = null;
+		Play(root =>
+		{
+			baker = World.Villager("Baker", new Vector3(10f, 0f, 10f));
+			baker.alwaysSkeptic = true;
+			Transform far = Levels.Child("Far", root, new Vector3(-10f, 0f, 10f)).transform;
+			Ev<USMultiMoveAgentTo>(0f).agentsToMove.Add(new USMultiMoveAgentTo.AgentMovementData { villagerName = "Baker", destination = far });
+		}, 1f);
+		Assert.True(baker.IsInState(Villager.VillagerState.MoveTo));
+		Assert.False(Finished);
+	}
+
+	[Fact]
 	public void TeleportVillagerPutsTheInnovatorAtTheDestination()
 	{
 		Transform spot = null;
