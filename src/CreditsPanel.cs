@@ -135,7 +135,7 @@ public class CreditsPanel : AboutPanel
 	void FixedUpdate()
 	{
 		// reset auto-scrolling if touching
-		if(Input.touchCount > 0 || Input.GetMouseButton(0) || Input.GetMouseButton(1) || Input.mouseScrollDelta != Vector3.zero)
+		if(Input.touchCount > 0 || Input.GetMouseButton(0) || Input.GetMouseButton(1) || (Vector3)Input.mouseScrollDelta != Vector3.zero)
 		{
 			this.scrolling = false;
 			this.lastTouchTime = Time.time;
