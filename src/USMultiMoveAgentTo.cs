@@ -52,10 +52,17 @@ public class USMultiMoveAgentTo : USEventBase
 		// Always true here because of the early return above.
 		if (Application.isPlaying)
 		{
+			// The movers of an earlier fire are destroyed and dropped, so they neither pile up nor
+			// move their agents again.
+			for (int i = 0; i < moveToComponents.Count; i++)
+			{
+				Destroy(moveToComponents[i].gameObject);
+			}
+			moveToComponents.Clear();
+
 			for (int i = 0; i < agentsToMove.Count; i++)
 			{
-				// Each entry gets its own temporary mover object; these objects are never
-				// destroyed here.
+				// Each entry gets its own temporary mover object, kept until the next fire.
 				GameObject go = new GameObject();
 				USMoveAgentTo moveToComponent = go.AddComponent<USMoveAgentTo>();
 				moveToComponent.useInnovator = agentsToMove[i].useInnovator;
@@ -79,8 +86,6 @@ public class USMultiMoveAgentTo : USEventBase
 				moveToComponent.targetInnovator = agentsToMove[i].targetInnovator;
 				moveToComponent.targetThisVillagerByName = agentsToMove[i].targetThisVillagerByName;
 
-				// Components from earlier fires are kept, so firing again moves those agents again
-				// and waits on them too.
 				moveToComponents.Add(moveToComponent);
 			}
 
