@@ -15,8 +15,8 @@ public class AboutPanel : BasePanel
 	public GameObject closeButton;
 
 	public UISprite background;
-	public Color inCreditsBGColor = new Color(27, 30, 27);
-	public Color inMenuBGColor = new Color(8, 40, 71);
+	public Color inCreditsBGColor = new Color(27 / 255f, 30 / 255f, 27 / 255f);
+	public Color inMenuBGColor = new Color(8 / 255f, 40 / 255f, 71 / 255f);
 
 	private UIScrollView scrollView;
 

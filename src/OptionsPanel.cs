@@ -66,11 +66,11 @@ public class OptionsPanel : BasePanel
 
 		base.OnActivate();
 
-		readyToAcceptSliderInput = true;
-
 		// Volumes are stored as integers 0–10; 7 maps to slider 0.7.
 		musicVolumeSlider.value = UnityEngine.PlayerPrefs.GetInt("MusicVolume", 10) / 10.0f;
 		sfxVolumeSlider.value = UnityEngine.PlayerPrefs.GetInt("SFXVolume", 10) / 10.0f;
+
+		readyToAcceptSliderInput = true;
 
 		//only show the clear savegame button when there is a savegame
 		clearButton.SetActive(SaveGameManager.HasValidSavegame(SaveGameManager.savegameName));

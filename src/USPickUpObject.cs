@@ -36,9 +36,9 @@ public class USPickUpObject : USEventBase
 		}
 		else
 		{
-			// With no target, targetCharacter stays null and the WaitForPickup coroutine that
-			// follows will fail.
+			// With no target there is no one to pick up, so the coroutine is not started.
 			Debug.LogError("No target assigned for USPickUpObject");
+			return;
 		}
 
 		// The coroutine starts even when pauseSequenceUntilPickup is false; it still plays the
@@ -57,8 +57,9 @@ public class USPickUpObject : USEventBase
 			Sequence.Pause(); 
 		}
 
-		// Pickup starts once the character is within 1 world unit of the target.
-		while ((targetCharacter.transform.position - carryTarget.transform.position).magnitude > 1)
+		// Pickup starts once the character is within 1 world unit of the target, or once the
+		// target is gone.
+		while (carryTarget != null && (targetCharacter.transform.position - carryTarget.transform.position).magnitude > 1)
 		{
 			yield return null;
 		}

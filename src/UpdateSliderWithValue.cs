@@ -29,6 +29,7 @@ public class UpdateSliderWithValue : MonoBehaviour
 		if(!slider)
 		{
 			Debug.LogError("Missing a slider to work with in " + this.name);
+			return;
 		}
 		// Replaces any inspector value with the sprite on the slider's foreground.
 		foregroundSprite = slider.foregroundWidget.GetComponent<UISprite>();
