@@ -206,7 +206,7 @@ namespace Solvino
 				Vector3 pointOnSeg = lastPoint + (curPoint - lastPoint) * clampT;
 				
 				float dist = Vector3.Distance( in_position, pointOnSeg );
-				if ( smallestLength < 0 || dist < smallestDist )
+				if ( smallestDist < 0 || dist < smallestDist )
 				{
 					smallestDist = dist;
 

@@ -96,6 +96,12 @@ public class UtilityCodeTests : GameTest
 			last = next;
 		}
 		Assert.Equal(new Vector3(4, 0, 12), last);
+
+		// Before the start the first chord is the nearest, and the length runs on below 0.
+		float length0, offset;
+		spline.GetSplineLengthAndDistanceAt(new Vector3(-2, 0, 0), out length0, out offset);
+		Assert.Equal(-2f, length0, 1);
+		Assert.InRange(offset, -0.2f, 0.2f);
 	}
 
 	[Fact]
