@@ -258,8 +258,8 @@ public class MeshAdjacencyInfo
 
 		public float length {
 			get{
-				// Length is cached on first read and never refreshed, so it keeps the distance
-				// measured before any later vertex moves.
+				// Length is cached on first read and measured again after RecalculateCollapseCost,
+				// so a recalculated cost reads the distance after any vertex moves.
 				if(_length < 0) _length = Vector3.Distance(v0.position, v1.position);
 				return _length;
 			}
@@ -293,6 +293,7 @@ public class MeshAdjacencyInfo
 		
 		public float RecalculateCollapseCost(){
 			cachedCostIsValid = false;
+			_length = -1.0f;
 			return collapseCost;
 		}
 		
@@ -1257,7 +1258,7 @@ public class MeshAdjacencyInfo
 			Vector3 newPos = weightedProgressFromVertToKeep * toCollapse.v0.position + (1 - weightedProgressFromVertToKeep) * toCollapse.v1.position;
 			
 			//do a linear interpretation of the new color
-			Color32 newColor = Color32.Lerp(toCollapse.v0.color32, toCollapse.v1.color32, weightedProgressFromVertToKeep);
+			Color32 newColor = Color32.Lerp(toCollapse.v1.color32, toCollapse.v0.color32, weightedProgressFromVertToKeep);
 			
 			//do a linear interpretation of the normal
 			Vector3 newNormal = Vector3.Normalize(weightedProgressFromVertToKeep * toCollapse.v0.normal + (1 - weightedProgressFromVertToKeep) * toCollapse.v1.normal);

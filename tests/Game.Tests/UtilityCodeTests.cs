@@ -6,7 +6,8 @@ using Xunit;
 
 public class UtilityCodeTests : GameTest
 {
-	/// <summary>A flat 6 x 6 grid of vertices in two submeshes, red for x &lt;= 2 and blue beyond, so the seam lies between x = 2 and 3.</summary>
+	/// <summary>A flat 6 x 6 grid of vertices in two submeshes, red for x &lt;= 2 and blue beyond, so the seam lies between x = 2 and 3;
+	/// green rises by 10 a step in x and z, within the colour tolerance.</summary>
 	static Mesh Grid()
 	{
 		var vertices = new List<Vector3>();
@@ -16,7 +17,7 @@ public class UtilityCodeTests : GameTest
 			for (int x = 0; x < 6; x++)
 			{
 				vertices.Add(new Vector3(x, 0, z));
-				colors.Add(x <= 2 ? new Color32(255, 0, 0, 255) : new Color32(0, 0, 255, 255));
+				colors.Add(x <= 2 ? new Color32(255, (byte)(10 * (x + z)), 0, 255) : new Color32(0, (byte)(10 * (x + z)), 255, 255));
 				normals.Add(Vector3.up);
 			}
 		var near = new List<int>();
@@ -67,7 +68,14 @@ public class UtilityCodeTests : GameTest
 				int index = System.Array.FindIndex(vertices, v => v == new Vector3(x, 0, z));
 				Assert.True(index >= 0, "vertex (" + x + ", " + z + ") moved");
 				Assert.Equal(x <= 2 ? 255 : 0, colors[index].r);
+				Assert.Equal(10 * (x + z), colors[index].g);
 			}
+		// A collapse moves the kept vertex; a cost worked out again reads the edge's new length.
+		foreach (MeshAdjacencyInfo.EdgeInfo edge in info.edgeData)
+		{
+			edge.RecalculateCollapseCost();
+			Assert.Equal(Vector3.Distance(edge.v0.position, edge.v1.position), edge.length, 4);
+		}
 	}
 
 	[Fact]
