@@ -1208,8 +1208,8 @@ public class MeshAdjacencyInfo
 					    && !EdgeCollapseCostEvaluator.IsVertexMutable(candidate.v1))
 				  ){
 				  	//if the vertexes of one edge of a triangle are immutable,
-				  	//boot it from the search group forever
-				  	skipUntil ++;
+				  	//boot it from the search group once all before it are booted
+				  	if(j == skipUntil) skipUntil ++;
 				  	continue;
 				}
 				
@@ -1235,10 +1235,10 @@ public class MeshAdjacencyInfo
 
 			
 			// No edge can be collapsed without breaking the rules, so the loop ends early and
-			// currentNumVertsRemoved is not updated for this call.
+			// currentNumVertsRemoved still adds what this call removed.
 			if(toCollapse == null){
 				//yay, we gotta stop.
-				return;
+				break;
 			}
 			
 			// v0 always survives and v1 is always folded into it. ComputeV0Weight returns 1 when
@@ -1358,6 +1358,9 @@ public class MeshAdjacencyInfo
 	        
 	        //update the edges who got cut off
 	        foreach(EdgeInfo edge in trianglesShared){
+				// Taking an edge out or putting it back below skipUntil shifts the edges there, so
+				// the scan falls back to its place.
+				skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, FindEdgeIndex(edge)));
 				//go through list and remove it
 				RemoveEdge(edge);
 
@@ -1367,6 +1370,7 @@ public class MeshAdjacencyInfo
 
 				if(edge.triangles.Count > 0){
 					AddUniqueEdge(edge);
+					skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, edgeData.IndexOf(edge)));
 				}
 	        }
 	        

@@ -79,6 +79,43 @@ public class UtilityCodeTests : GameTest
 	}
 
 	[Fact]
+	public void SimplifyingUntilNothingIsLeftToCollapseStopsThereAndCountsWhatItRemoved()
+	{
+		// In one colour all over, one call takes every collapse it can: a second finds none.
+		Mesh mesh = Grid();
+		mesh.colors32 = new Color32[36];
+		var info = new MeshAdjacencyInfo(mesh);
+		info.SimplifyCollapseEdges(0);
+		int left = info.ExportMesh().vertices.Length;
+		Assert.InRange(left, 20, 30);
+		info.SimplifyCollapseEdges(0);
+		Assert.Equal(left, info.ExportMesh().vertices.Length);
+
+		// The blue side's inner column stands out in green until the tolerance is raised, and a
+		// call that runs out still counts what it removed.
+		mesh = Grid();
+		Color32[] colors = mesh.colors32;
+		for (int i = 4; i < 36; i += 6)
+			colors[i].g += 30;
+		mesh.colors32 = colors;
+		info = new MeshAdjacencyInfo(mesh);
+		info.SimplifyCollapseEdges(0);
+		left = info.ExportMesh().vertices.Length;
+		Assert.InRange(left, 28, 35);
+		// With that column let through, one more vertex can go, and only one.
+		MeshAdjacencyInfo.perChannelVertexColorTolerance = 50;
+		try
+		{
+			info.SimplifyCollapseEdges(left - 1);
+		}
+		finally
+		{
+			MeshAdjacencyInfo.perChannelVertexColorTolerance = 25;
+		}
+		Assert.Equal(left - 1, info.ExportMesh().vertices.Length);
+	}
+
+	[Fact]
 	public void UniformSplineMapsLengthAndValueBothWaysAndWalksAtEvenSteps()
 	{
 		var spline = new UniformCubicSpline();
