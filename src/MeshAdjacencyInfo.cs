@@ -258,8 +258,8 @@ public class MeshAdjacencyInfo
 
 		public float length {
 			get{
-				// Length is cached on first read and never refreshed, so it keeps the distance
-				// measured before any later vertex moves.
+				// Length is cached on first read and measured again after RecalculateCollapseCost,
+				// so a recalculated cost reads the distance after any vertex moves.
 				if(_length < 0) _length = Vector3.Distance(v0.position, v1.position);
 				return _length;
 			}
@@ -293,6 +293,7 @@ public class MeshAdjacencyInfo
 		
 		public float RecalculateCollapseCost(){
 			cachedCostIsValid = false;
+			_length = -1.0f;
 			return collapseCost;
 		}
 		
@@ -1207,8 +1208,8 @@ public class MeshAdjacencyInfo
 					    && !EdgeCollapseCostEvaluator.IsVertexMutable(candidate.v1))
 				  ){
 				  	//if the vertexes of one edge of a triangle are immutable,
-				  	//boot it from the search group forever
-				  	skipUntil ++;
+				  	//boot it from the search group once all before it are booted
+				  	if(j == skipUntil) skipUntil ++;
 				  	continue;
 				}
 				
@@ -1234,10 +1235,10 @@ public class MeshAdjacencyInfo
 
 			
 			// No edge can be collapsed without breaking the rules, so the loop ends early and
-			// currentNumVertsRemoved is not updated for this call.
+			// currentNumVertsRemoved still adds what this call removed.
 			if(toCollapse == null){
 				//yay, we gotta stop.
-				return;
+				break;
 			}
 			
 			// v0 always survives and v1 is always folded into it. ComputeV0Weight returns 1 when
@@ -1257,7 +1258,7 @@ public class MeshAdjacencyInfo
 			Vector3 newPos = weightedProgressFromVertToKeep * toCollapse.v0.position + (1 - weightedProgressFromVertToKeep) * toCollapse.v1.position;
 			
 			//do a linear interpretation of the new color
-			Color32 newColor = Color32.Lerp(toCollapse.v0.color32, toCollapse.v1.color32, weightedProgressFromVertToKeep);
+			Color32 newColor = Color32.Lerp(toCollapse.v1.color32, toCollapse.v0.color32, weightedProgressFromVertToKeep);
 			
 			//do a linear interpretation of the normal
 			Vector3 newNormal = Vector3.Normalize(weightedProgressFromVertToKeep * toCollapse.v0.normal + (1 - weightedProgressFromVertToKeep) * toCollapse.v1.normal);
@@ -1357,6 +1358,9 @@ public class MeshAdjacencyInfo
 	        
 	        //update the edges who got cut off
 	        foreach(EdgeInfo edge in trianglesShared){
+				// Taking an edge out or putting it back below skipUntil shifts the edges there, so
+				// the scan falls back to its place.
+				skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, FindEdgeIndex(edge)));
 				//go through list and remove it
 				RemoveEdge(edge);
 
@@ -1366,6 +1370,7 @@ public class MeshAdjacencyInfo
 
 				if(edge.triangles.Count > 0){
 					AddUniqueEdge(edge);
+					skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, edgeData.IndexOf(edge)));
 				}
 	        }
 	        

@@ -6,7 +6,8 @@ using Xunit;
 
 public class UtilityCodeTests : GameTest
 {
-	/// <summary>A flat 6 x 6 grid of vertices in two submeshes, red for x &lt;= 2 and blue beyond, so the seam lies between x = 2 and 3.</summary>
+	/// <summary>A flat 6 x 6 grid of vertices in two submeshes, red for x &lt;= 2 and blue beyond, so the seam lies between x = 2 and 3;
+	/// green rises by 10 a step in x and z, within the colour tolerance.</summary>
 	static Mesh Grid()
 	{
 		var vertices = new List<Vector3>();
@@ -16,7 +17,7 @@ public class UtilityCodeTests : GameTest
 			for (int x = 0; x < 6; x++)
 			{
 				vertices.Add(new Vector3(x, 0, z));
-				colors.Add(x <= 2 ? new Color32(255, 0, 0, 255) : new Color32(0, 0, 255, 255));
+				colors.Add(x <= 2 ? new Color32(255, (byte)(10 * (x + z)), 0, 255) : new Color32(0, (byte)(10 * (x + z)), 255, 255));
 				normals.Add(Vector3.up);
 			}
 		var near = new List<int>();
@@ -67,7 +68,51 @@ public class UtilityCodeTests : GameTest
 				int index = System.Array.FindIndex(vertices, v => v == new Vector3(x, 0, z));
 				Assert.True(index >= 0, "vertex (" + x + ", " + z + ") moved");
 				Assert.Equal(x <= 2 ? 255 : 0, colors[index].r);
+				Assert.Equal(10 * (x + z), colors[index].g);
 			}
+		// A collapse moves the kept vertex; a cost worked out again reads the edge's new length.
+		foreach (MeshAdjacencyInfo.EdgeInfo edge in info.edgeData)
+		{
+			edge.RecalculateCollapseCost();
+			Assert.Equal(Vector3.Distance(edge.v0.position, edge.v1.position), edge.length, 4);
+		}
+	}
+
+	[Fact]
+	public void SimplifyingUntilNothingIsLeftToCollapseStopsThereAndCountsWhatItRemoved()
+	{
+		// In one colour all over, one call takes every collapse it can: a second finds none.
+		Mesh mesh = Grid();
+		mesh.colors32 = new Color32[36];
+		var info = new MeshAdjacencyInfo(mesh);
+		info.SimplifyCollapseEdges(0);
+		int left = info.ExportMesh().vertices.Length;
+		Assert.InRange(left, 20, 30);
+		info.SimplifyCollapseEdges(0);
+		Assert.Equal(left, info.ExportMesh().vertices.Length);
+
+		// The blue side's inner column stands out in green until the tolerance is raised, and a
+		// call that runs out still counts what it removed.
+		mesh = Grid();
+		Color32[] colors = mesh.colors32;
+		for (int i = 4; i < 36; i += 6)
+			colors[i].g += 30;
+		mesh.colors32 = colors;
+		info = new MeshAdjacencyInfo(mesh);
+		info.SimplifyCollapseEdges(0);
+		left = info.ExportMesh().vertices.Length;
+		Assert.InRange(left, 28, 35);
+		// With that column let through, one more vertex can go, and only one.
+		MeshAdjacencyInfo.perChannelVertexColorTolerance = 50;
+		try
+		{
+			info.SimplifyCollapseEdges(left - 1);
+		}
+		finally
+		{
+			MeshAdjacencyInfo.perChannelVertexColorTolerance = 25;
+		}
+		Assert.Equal(left - 1, info.ExportMesh().vertices.Length);
 	}
 
 	[Fact]
@@ -96,6 +141,12 @@ public class UtilityCodeTests : GameTest
 			last = next;
 		}
 		Assert.Equal(new Vector3(4, 0, 12), last);
+
+		// Before the start the first chord is the nearest, and the length runs on below 0.
+		float length0, offset;
+		spline.GetSplineLengthAndDistanceAt(new Vector3(-2, 0, 0), out length0, out offset);
+		Assert.Equal(-2f, length0, 1);
+		Assert.InRange(offset, -0.2f, 0.2f);
 	}
 
 	[Fact]
