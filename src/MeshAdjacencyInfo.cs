@@ -1370,7 +1370,7 @@ public class MeshAdjacencyInfo
 
 				if(edge.triangles.Count > 0){
 					AddUniqueEdge(edge);
-					skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, edgeData.IndexOf(edge)));
+					skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, FindEdgeIndex(edge)));
 				}
 	        }
 	        
