@@ -23,9 +23,7 @@ public static class ListExtensions
 	/// </summary>
 	public static int AddSorted<T>(this List<T> list, T item) where T : System.IComparable<T>
 	{
-		int index = list.FindInsertIndexBinarySearch( item );
-		
-		int retIndex = index;
+		int retIndex = list.FindInsertIndexBinarySearch( item );
 		// -1 means the item is greater than every element, so it goes at the end.
 		if ( retIndex == -1 )
 		{
@@ -143,9 +141,7 @@ public static class ListExtensions
 	/// </summary>
 	public static int AddSorted<T>(this List<T> list, T item, IComparer<T> comparer )
 	{
-		int index = list.FindInsertIndexBinarySearch( item, comparer );
-		
-		int retIndex = index;
+		int retIndex = list.FindInsertIndexBinarySearch( item, comparer );
 		if ( retIndex == -1 )
 		{
 			list.Add( item );

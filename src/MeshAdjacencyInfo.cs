@@ -469,20 +469,20 @@ public class MeshAdjacencyInfo
 			
 			//we have to do this lest we get mismatched values
 			//eg. triangles have reversed definitions
-			int indexOfLargerVertexX = x.v0.originalIndex < x.v1.originalIndex ? x.v0.originalIndex : x.v1.originalIndex;
-			int indexOfSmallerVertexX = x.v0.originalIndex < x.v1.originalIndex ? x.v1.originalIndex : x.v0.originalIndex;
+			int indexOfSmallerVertexX = x.v0.originalIndex < x.v1.originalIndex ? x.v0.originalIndex : x.v1.originalIndex;
+			int indexOfLargerVertexX = x.v0.originalIndex < x.v1.originalIndex ? x.v1.originalIndex : x.v0.originalIndex;
 			
-			int indexOfLargerVertexY = y.v0.originalIndex < y.v1.originalIndex ? y.v0.originalIndex : y.v1.originalIndex;
-			int indexOfSmallerVertexY = y.v0.originalIndex < y.v1.originalIndex ? y.v1.originalIndex : y.v0.originalIndex;
+			int indexOfSmallerVertexY = y.v0.originalIndex < y.v1.originalIndex ? y.v0.originalIndex : y.v1.originalIndex;
+			int indexOfLargerVertexY = y.v0.originalIndex < y.v1.originalIndex ? y.v1.originalIndex : y.v0.originalIndex;
 			
-			if(indexOfLargerVertexX < indexOfLargerVertexY)
+			if(indexOfSmallerVertexX < indexOfSmallerVertexY)
 				return -1;
-			else if(indexOfLargerVertexX > indexOfLargerVertexY)
+			else if(indexOfSmallerVertexX > indexOfSmallerVertexY)
 				return 1;
 			else{
-					if(indexOfSmallerVertexX < indexOfSmallerVertexY)
+					if(indexOfLargerVertexX < indexOfLargerVertexY)
 						return -1;
-					else if(indexOfSmallerVertexX > indexOfSmallerVertexY)
+					else if(indexOfLargerVertexX > indexOfLargerVertexY)
 						return 1;
 					else
 						return 0;
@@ -1271,7 +1271,7 @@ public class MeshAdjacencyInfo
 			vertToKeep.normal = newNormal;
 			vertToKeep.uv = newUv;
 
-			List<EdgeInfo> trianglesShared = new List<EdgeInfo>();
+			List<EdgeInfo> edgesToUpdate = new List<EdgeInfo>();
 
 	        //update the triangles
 	        //mark dead triangles
@@ -1294,7 +1294,7 @@ public class MeshAdjacencyInfo
 						//remove triangle from edge
 						edge.triangles.Remove(triangle);
 						//mark the edge for updating
-						trianglesShared.AddUnique(edge);
+						edgesToUpdate.AddUnique(edge);
 					}
 					
 					triangle.edges.Clear();
@@ -1335,8 +1335,8 @@ public class MeshAdjacencyInfo
 						else
 							edgeNew = edgeData[findEdgeIndex];
 							
-						trianglesShared.AddUnique(triangle.edges[eindex]);
-						trianglesShared.AddUnique(edgeNew);
+						edgesToUpdate.AddUnique(triangle.edges[eindex]);
+						edgesToUpdate.AddUnique(edgeNew);
 	
 						//disconnect tri from dud edge
 						triangle.edges[eindex].triangles.Remove(triangle);
@@ -1357,7 +1357,7 @@ public class MeshAdjacencyInfo
 	        }
 	        
 	        //update the edges who got cut off
-	        foreach(EdgeInfo edge in trianglesShared){
+	        foreach(EdgeInfo edge in edgesToUpdate){
 				// Taking an edge out or putting it back below skipUntil shifts the edges there, so
 				// the scan falls back to its place.
 				skipUntil = Mathf.Min(skipUntil, Mathf.Max(0, FindEdgeIndex(edge)));

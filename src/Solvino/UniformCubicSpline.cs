@@ -94,7 +94,7 @@ namespace Solvino
 		
 		public void DrawGizmoSplineAlongLength( int in_numPoints, Color in_curveColor, bool in_drawCurve, bool in_drawTangents, bool in_drawNormals, bool in_drawLengthError)
 		{
-			float totlaLength = GetTotalLength();
+			float totalLength = GetTotalLength();
 			
 			// A fixed 200 points gives 199 chords; for a total length of 10 each step is 10/199,
 			// about 0.05.
@@ -103,7 +103,7 @@ namespace Solvino
 			
 			for ( int i = 1; i < len; i++ )
 			{
-				float tryLength = totlaLength * i / (len - 1);
+				float tryLength = totalLength * i / (len - 1);
 				
 				Vector3 curPoint = EvaluateForLength( tryLength );
 				
@@ -129,7 +129,7 @@ namespace Solvino
 				
 				if ( in_drawLengthError )
 				{
-					float checkLength = totlaLength * (i - 1) / (len - 1);
+					float checkLength = totalLength * (i - 1) / (len - 1);
 					
 					
 					float sampleLength = tryLength - checkLength;
@@ -177,7 +177,7 @@ namespace Solvino
 			out_segPoint1 = out_segPoint2 = Vector3.zero;
 			out_pointMatch = Vector3.zero;
 
-			float totlaLength = GetTotalLength();
+			float totalLength = GetTotalLength();
 			
 			// Brute-force search over 30 chords per control point; its cost grows with the point
 			// count.
@@ -193,7 +193,7 @@ namespace Solvino
 			float smallestHeight = -1;
 			for ( int i = 1; i < len; i++ )
 			{
-				float tryLength = totlaLength * i / (len - 1);
+				float tryLength = totalLength * i / (len - 1);
 				
 				Vector3 curPoint = EvaluateForLength( tryLength );
 
