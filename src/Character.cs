@@ -167,14 +167,14 @@ public abstract class Character : MonoBehaviour {
       return;
     }
 
-    SingleWaste otherSingleWaste = carriedObject != null ? carriedObject.GetComponent<SingleWaste>() : null;
+    SingleWaste carriedSingleWaste = carriedObject != null ? carriedObject.GetComponent<SingleWaste>() : null;
     int carriedCount = 0;
-    if ( otherSingleWaste != null ) {
-      carriedCount = otherSingleWaste.quantity;
+    if ( carriedSingleWaste != null ) {
+      carriedCount = carriedSingleWaste.quantity;
     }
     // Carrying something that is not waste leaves no room, so nothing is picked up.
     int spaceAvailable = 0;
-    if ( otherSingleWaste != null ) {
+    if ( carriedSingleWaste != null ) {
       spaceAvailable = GameManager.Instance.GetMaxCarryQuantity() - carriedCount;
     } else if ( carriedObject == null ) {
       spaceAvailable = GameManager.Instance.GetMaxCarryQuantity();
@@ -196,7 +196,7 @@ public abstract class Character : MonoBehaviour {
             targetSingleWaste = singleWaste;
             pickupTargetWaste = false;
           }
-          otherSingleWaste.quantity += quantityConsumed;
+          carriedSingleWaste.quantity += quantityConsumed;
           UpdateBasketStateFromCarryCount();
         }
       } else if ( in_allowTrashPile )  {
@@ -211,7 +211,7 @@ public abstract class Character : MonoBehaviour {
             if ( carriedObject == null ) {
               targetWastePile = wastePile;
             } else {
-              otherSingleWaste.quantity += quantityConsumed;
+              carriedSingleWaste.quantity += quantityConsumed;
               UpdateBasketStateFromCarryCount();
             }
           }

@@ -514,8 +514,8 @@ public class GameManager: MonoBehaviour
 				( Input.touchCount == 1 && Input.touches[0].phase == TouchPhase.Began ) )
 			{
 				Ray ray = 
-					Input.touchCount == 1 ? ray = Camera.main.ScreenPointToRay( Input.touches[0].position ) :
-					ray = Camera.main.ScreenPointToRay( Input.mousePosition );
+					Input.touchCount == 1 ? Camera.main.ScreenPointToRay( Input.touches[0].position ) :
+					Camera.main.ScreenPointToRay( Input.mousePosition );
 				// Every collider within 150 units along the ray gets the press, not just the
 				// nearest one.
 				RaycastHit[] hitInfo = Physics.RaycastAll( ray, 150 );
@@ -531,8 +531,8 @@ public class GameManager: MonoBehaviour
 				( Input.touchCount == 1 && Input.touches[0].phase == TouchPhase.Ended ) )
 			{
 				Ray ray = 
-					Input.touchCount == 1 ? ray = Camera.main.ScreenPointToRay( Input.touches[0].position ) :
-					ray = Camera.main.ScreenPointToRay( Input.mousePosition );
+					Input.touchCount == 1 ? Camera.main.ScreenPointToRay( Input.touches[0].position ) :
+					Camera.main.ScreenPointToRay( Input.mousePosition );
 				RaycastHit[] hitInfo = Physics.RaycastAll( ray, 150 );
 				
 				for( int i = 0; i < hitInfo.Length; ++i )

@@ -337,10 +337,10 @@ public class Villager : Character {
             
             if (!startedFollowingOnce)
             {
-                foreach (Villager verif in familyToActivate)
+                foreach (Villager familyMember in familyToActivate)
                 {
-                    verif.gameObject.SetActive(true);
-                    verif.FollowInnovator(in_canShowFollowMessage);
+                    familyMember.gameObject.SetActive(true);
+                    familyMember.FollowInnovator(in_canShowFollowMessage);
                 }
                 startedFollowingOnce = true;
 
@@ -369,10 +369,10 @@ public class Villager : Character {
             GameManager.Instance.innovator.RemoveFollower(this);
 
             agent.Stop();
-            foreach (Villager verif in familyToActivate)
+            foreach (Villager familyMember in familyToActivate)
             {
-                verif.gameObject.SetActive(false);
-                verif.UnfollowInnovator();
+                familyMember.gameObject.SetActive(false);
+                familyMember.UnfollowInnovator();
             }
         }
 	}
@@ -472,8 +472,8 @@ public class Villager : Character {
         }
         else if (state == VillagerState.MiningWastePile)
         {
-            bool checkForWasteSresistance = assignedSingleWaste == null; // If you were assigned a single waste, this is false
-            CheckForWasteTrigger(in_other, checkForWasteSresistance);
+            bool allowTrashPile = assignedSingleWaste == null; // If you were assigned a single waste, this is false
+            CheckForWasteTrigger(in_other, allowTrashPile);
             SingleWaste singleWaste = in_other.GetComponent<SingleWaste>();
             if (singleWaste == assignedSingleWaste)
             {
@@ -945,21 +945,21 @@ public class Villager : Character {
         base.Load(in_reader);
         
         Vector3 newPos = new Vector3();
-        string write = in_reader.ReadLine();
-        newPos.x = float.Parse(write);
-        write = in_reader.ReadLine();
-        newPos.y = float.Parse(write);
-        write = in_reader.ReadLine();
-        newPos.z = float.Parse(write);
+        string readLine = in_reader.ReadLine();
+        newPos.x = float.Parse(readLine);
+        readLine = in_reader.ReadLine();
+        newPos.y = float.Parse(readLine);
+        readLine = in_reader.ReadLine();
+        newPos.z = float.Parse(readLine);
         Quaternion newRot = new Quaternion();
-        write = in_reader.ReadLine();
-        newRot.x = float.Parse(write);
-        write = in_reader.ReadLine();
-        newRot.y = float.Parse(write);
-        write = in_reader.ReadLine();
-        newRot.z = float.Parse(write);
-        write = in_reader.ReadLine();
-        newRot.w = float.Parse(write);
+        readLine = in_reader.ReadLine();
+        newRot.x = float.Parse(readLine);
+        readLine = in_reader.ReadLine();
+        newRot.y = float.Parse(readLine);
+        readLine = in_reader.ReadLine();
+        newRot.z = float.Parse(readLine);
+        readLine = in_reader.ReadLine();
+        newRot.w = float.Parse(readLine);
         alwaysSkeptic = (in_reader.ReadLine() == "1") ? true : false;
         int numberOfResearches = int.Parse(in_reader.ReadLine());
         researchRequirements.Clear();
