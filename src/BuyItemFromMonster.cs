@@ -93,9 +93,9 @@ public class BuyItemFromMonster : MonoBehaviour
 		}
 		while(amountToToss > 0)
 		{
-			// Each throw takes at most one batch: with potatoes (carryable 0) and cost 5, the
+			// Each throw takes at most one batch: with potatoes and cost 5, the
 			// throws are 2, 2, 1; with peels and cost 45, 30 then 15.
-			int amountTossed = Mathf.Min(amountToToss, GameManager.Instance.currentAllowedCarryable == 0 ? potatoesPerThrow : peelsPerThrow);
+			int amountTossed = Mathf.Min(amountToToss, GameManager.Instance.currentAllowedCarryable == CarryableType.Potato ? potatoesPerThrow : peelsPerThrow);
 			// Only the player's innovator spends resources; other buyers throw for free.
 			if(in_buyer == GameManager.Instance.innovator)
 			{
@@ -106,7 +106,7 @@ public class BuyItemFromMonster : MonoBehaviour
 			MasterAudio.PlaySound("Throwing_To_Monster");
 			MasterAudio.PlaySound("Potato_In_Monster", 1.0f, 1.0f, 0.8f);
 			GameObject newTossedItem;
-			if(GameManager.Instance.currentAllowedCarryable == 0)
+			if(GameManager.Instance.currentAllowedCarryable == CarryableType.Potato)
 			{
 				newTossedItem = Instantiate(potatoesMesh, in_buyer.transform.position + Vector3.up, Quaternion.LookRotation(buyerFaceDirection)) as GameObject;
 			}
@@ -116,7 +116,7 @@ public class BuyItemFromMonster : MonoBehaviour
 			}
 			// Only potatoes change the basket look per throw; peels empty the basket once after
 			// the loop.
-			if(in_buyer == GameManager.Instance.innovator && GameManager.Instance.currentAllowedCarryable == 0)
+			if(in_buyer == GameManager.Instance.innovator && GameManager.Instance.currentAllowedCarryable == CarryableType.Potato)
 			{
 				GameManager.Instance.innovator.UpdateBasketStateFromCarryCount();
 			}

@@ -25,7 +25,7 @@ public class DestructibleObject : VillagerInteraction {
 
   public List<GameObject> objectsToShowInOrder = new List<GameObject>();
   List<ParticleSystem> particleSystems = new List<ParticleSystem>();
-  float particlesRatioFrequency = 0.5f;
+  float particlesInterval = 0.5f;
   public float maxTime;
   public float minTime;
 
@@ -38,7 +38,7 @@ public class DestructibleObject : VillagerInteraction {
   public bool destroyed;
 
   float completionRatio;
-  float particlesRemainingRatio;
+  float particlesTimeLeft;
   int currentShownIndex;
 
   protected override void Start() {
@@ -63,7 +63,7 @@ public class DestructibleObject : VillagerInteraction {
       objectsToShowInOrder[i].SetActive( false );
     }
 
-    particlesRemainingRatio = particlesRatioFrequency;
+    particlesTimeLeft = particlesInterval;
 
     if ( soundStyle == SoundStyle.Wood ) {
       breakSounds.Add( "Wood_Break_01" );
@@ -132,12 +132,12 @@ public class DestructibleObject : VillagerInteraction {
   void OnColliderTap() {
     if ( IsInteractionAllowed() ) {
 			if ( villagers.Count == 0 ) {
-        int available = GameManager.Instance.innovator.OnDestructibleTouch( this );
-        // Zero available hides the spots; otherwise the free spots flash.
-        if ( available == 0 ) {
+        int missingSpots = GameManager.Instance.innovator.OnDestructibleTouch( this );
+        // With no spot missing, the spots hide; otherwise the free spots flash.
+        if ( missingSpots == 0 ) {
           SetSpotsActive( false, false );
         } else {
-          FlashMissingSpots( available );
+          FlashMissingSpots( missingSpots );
         }
       } else {
         StopLoopSound();
@@ -197,10 +197,10 @@ public class DestructibleObject : VillagerInteraction {
         var completionThisFrame = completion * Time.deltaTime;
         completionRatio += completionThisFrame;
 
-        particlesRemainingRatio -= Time.deltaTime;
-        if ( particlesRemainingRatio < 0 ) {
+        particlesTimeLeft -= Time.deltaTime;
+        if ( particlesTimeLeft < 0 ) {
           if ( particleSystems.Count > 0 ) {
-            // Every particlesRatioFrequency seconds, one random top-level system is restarted.
+            // Every particlesInterval seconds, one random top-level system is restarted.
             var index = Random.Range( 0, particleSystems.Count );
             var particleSys = particleSystems[index];
             if ( particleSys != null ) {
@@ -208,7 +208,7 @@ public class DestructibleObject : VillagerInteraction {
               particleSys.Play( true );
             }
           }
-          particlesRemainingRatio = particlesRatioFrequency;
+          particlesTimeLeft = particlesInterval;
         }
 
         var currentIndex = -1;

@@ -500,11 +500,11 @@ public class Innovator : Character
         readLine = in_reader.ReadLine(); pos.z = float.Parse( readLine );
         Teleport( pos );
         string savedString = in_reader.ReadLine();
-        int in_amount = Int32.Parse( savedString );
+        int potatoCount = Int32.Parse( savedString );
         // A count of zero or less restores no potatoes.
-        if( in_amount > 0 ) {
+        if( potatoCount > 0 ) {
             var waste = ( Instantiate( GameManager.Instance.potatoBitPrefab ) as GameObject ).GetComponent<SingleWaste>();
-            waste.quantity = in_amount;
+            waste.quantity = potatoCount;
             this.CheckForWasteTrigger( waste.collider, false );
 
             UpdateBasketStateFromCarryCount();

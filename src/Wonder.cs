@@ -273,7 +273,7 @@ public class Wonder : VillagerInteraction
 				wonderMoving = true;
 			}
 
-			bool hasArrived = false;
+			bool updateDestination = false;
 			// First frame of carrying: the agent takes over from the obstacle and the model is
 			// lifted.
 			if( !agent.enabled )
@@ -282,7 +282,7 @@ public class Wonder : VillagerInteraction
 				agent.enabled = true;
 				obstacle.enabled = false;
 
-				hasArrived = true;
+				updateDestination = true;
 
 				objectToOffset.transform.localPosition = new Vector3(objectToOffset.transform.localPosition.x, carryOffset, objectToOffset.transform.localPosition.z);
 			}
@@ -291,15 +291,15 @@ public class Wonder : VillagerInteraction
 			// stop dead.
 			if( agent.hasPath && agent.isPathStale )
 			{
-				hasArrived = true;
+				updateDestination = true;
 				stalePathPending = true;
 				agent.ResetPath();
 			}
 
-			if( hasArrived )
+			if( updateDestination )
 			{
 				agent.SetDestination( targetDestination.transform.position );
-				hasArrived = false;
+				updateDestination = false;
 			}
 
 			if( stalePathPending )
@@ -359,16 +359,16 @@ public class Wonder : VillagerInteraction
 		Vector3 loadedPos;
 		loadedPos = new Vector3();
 
-		string xPos = in_reader.ReadLine();
-		loadedPos.x = float.Parse( xPos );
-		xPos = in_reader.ReadLine();
-		loadedPos.y = float.Parse( xPos );
-		xPos = in_reader.ReadLine();
-		loadedPos.z = float.Parse( xPos );
-		xPos = in_reader.ReadLine();
+		string readLine = in_reader.ReadLine();
+		loadedPos.x = float.Parse( readLine );
+		readLine = in_reader.ReadLine();
+		loadedPos.y = float.Parse( readLine );
+		readLine = in_reader.ReadLine();
+		loadedPos.z = float.Parse( readLine );
+		readLine = in_reader.ReadLine();
 
 		// A placed wonder snaps to its target, so the saved position is ignored.
-		if( xPos == "1" )
+		if( readLine == "1" )
 		{
 			PlaceWonder();
 
