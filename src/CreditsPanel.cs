@@ -70,38 +70,38 @@ public class CreditsPanel : AboutPanel
 
 				if(line.StartsWith("BH:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, biosHeader) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, biosHeader);
 					offset = biosHeaderOffset;
 				}
 				else if(line.StartsWith("BT:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, biosTitle) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, biosTitle);
 					offset = biosTitleOffset;
 				}
 				else if(line.StartsWith("BN:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, biosName) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, biosName);
 					offset = biosNameOffset;
 				}
 				else if(line.StartsWith("BB:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, biosBody) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, biosBody);
 					offset = biosBodyOffset;
 					needsAllCaps = false;
 				}
 				else if(line.StartsWith("CH:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, creditsHeader) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, creditsHeader);
 					offset = creditsHeaderOffset;
 				}
 				else if(line.StartsWith("CT:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, creditsTitle) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, creditsTitle);
 					offset = creditsTitleOffset;
 				}
 				else if(line.StartsWith("CN:"))
 				{
-					toInstantiate = NGUITools.AddChild(textRoot, creditsName) as GameObject;
+					toInstantiate = NGUITools.AddChild(textRoot, creditsName);
 					offset = creditsNameOffset;
 				}
 				else if(int.TryParse(line, out tmp_spacer))        

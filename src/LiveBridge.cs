@@ -58,11 +58,11 @@ public class LiveBridge : VillagerInteraction
             Vector3 dropPoint = Vector3.zero;
             // Each villager is dropped at the cancel position nearest the leader, so none is left
             // stranded on the far side. With no cancel positions it goes to the world origin.
-            foreach( var position in cancelPositions ) {
-                float distance = ( position.position - GameManager.Instance.innovator.transform.position ).magnitude;
+            foreach( var cancelPosition in cancelPositions ) {
+                float distance = ( cancelPosition.position - GameManager.Instance.innovator.transform.position ).magnitude;
                 if( distance < smallestDistance ) {
                     smallestDistance = distance;
-                    dropPoint = position.position;
+                    dropPoint = cancelPosition.position;
                 }
             }
             // Moved directly while the agent is re-enabled afterward, then the mesh pose is reset.

@@ -46,8 +46,8 @@ public class TriggerSequence : MonoBehaviour
 			exclamationMark.SetActive (false);
 			
 			tapIndicator = NGUITools.AddChild (MainMenuManager.instance.speechBubblesParent.gameObject, GameManager.Instance.tapIndicatorPrefab);
-			TapIndicator trimmedTapIndicator = tapIndicator.GetComponent<TapIndicator> ();
-			trimmedTapIndicator.currentOwner = transform;
+			TapIndicator tapIndicatorScript = tapIndicator.GetComponent<TapIndicator> ();
+			tapIndicatorScript.currentOwner = transform;
 			tapIndicator.SetActive (false);
 		}
 		

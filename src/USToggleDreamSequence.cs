@@ -132,14 +132,14 @@ public class USToggleDreamSequence : USEventBase
         }
     }
     
-    public override void ProcessEvent(float deltaTime)
+    public override void ProcessEvent(float runningTime)
     {
         if (!Application.isPlaying) 
             return;
 
         // The parameter is running time since the event started, clamped so the curve input stays
         // within 0 to 1.
-        currentTime = Mathf.Clamp(deltaTime, 0, Duration);
+        currentTime = Mathf.Clamp(runningTime, 0, Duration);
 
         if (enable)
         {

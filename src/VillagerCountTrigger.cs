@@ -15,9 +15,9 @@ public class VillagerCountTrigger : VillagerInteraction
 	{
 		// One spot per villager index, spaced evenly on a circle so spot i matches
 		// GetDestinationForIndex(i).
-		for( int villCountTr=0; villCountTr < villagersCount; ++villCountTr )
+		for( int i=0; i < villagersCount; ++i )
 		{
-			Vector3 spotDestination = GetDestinationForIndex(villCountTr);
+			Vector3 spotDestination = GetDestinationForIndex(i);
 			GameObject spot = Instantiate( GameManager.Instance.spotPrefab, spotDestination, GameManager.Instance.spotPrefab.transform.rotation ) as GameObject;
 			spot.transform.parent = transform;
 			

@@ -105,8 +105,7 @@ public class WastePile : MonoBehaviour
 	public void Load( StringReader in_reader )
 	{
 		// Throws if the line is missing or not an integer.
-		int loadedWasteCount = int.Parse( in_reader.ReadLine() );
-		wasteCount = loadedWasteCount;
+		wasteCount = int.Parse( in_reader.ReadLine() );
 		if( wasteCount <= 0 )
 		{
 			for( int i=0; i<villagersStuck.Count; ++i )

@@ -54,12 +54,12 @@ public class WasteScale : MonoBehaviour
 		{
 			scaleObject.SetActive(true);
 
-			// With 50 of 100 bits, property is 0.5 and scale is 0.5 * (max - 0.25) + 0.25; the
+			// With 50 of 100 bits, fillFraction is 0.5 and scale is 0.5 * (max - 0.25) + 0.25; the
 			// inspector scale is the maximum.
-			float property = (float)(wasteCount - minWasteBits) / (float)(maxWasteBits - minWasteBits);
-			property = Mathf.Clamp01(property);
+			float fillFraction = (float)(wasteCount - minWasteBits) / (float)(maxWasteBits - minWasteBits);
+			fillFraction = Mathf.Clamp01(fillFraction);
 
-			float currentScale = property * (maxScale - minScale) + minScale;
+			float currentScale = fillFraction * (maxScale - minScale) + minScale;
 			// Radii only change when the scale does, which also re-enables the colliders after
 			// empty.
 			if( currentScale != scaleObject.transform.localScale.x )
@@ -71,13 +71,13 @@ public class WasteScale : MonoBehaviour
 					triggerToScale.enabled = true;
 					// Radii use the raw fraction, not the minimum-clamped scale, so they shrink
 					// toward zero.
-					triggerToScale.radius = baseTriggerRadius * property;
+					triggerToScale.radius = baseTriggerRadius * fillFraction;
 				}
 
 				if( obstacleToScale )
 				{
 					obstacleToScale.enabled = true;
-					obstacleToScale.radius = baseObstacleRadius * property;
+					obstacleToScale.radius = baseObstacleRadius * fillFraction;
 				}
 			}
 		}
