@@ -1,4 +1,4 @@
-// Tests of issue 12: wonders, destructible objects, live bridges, villager count triggers and the marker gate they
+// Wonders, destructible objects, live bridges, villager count triggers and the marker gate they
 // share. Two villagers follow the innovator; objects are tapped through the camera ray and a ColliderTap, as in a scene.
 using System;
 using System.Globalization;

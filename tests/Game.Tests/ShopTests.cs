@@ -1,4 +1,4 @@
-// Issue 13: the monster's shop, the buy sequence, research unlock and research type.
+// The monster's shop, the buy sequence, research unlock and research type.
 using System;
 using System.Collections.Generic;
 using System.Linq;

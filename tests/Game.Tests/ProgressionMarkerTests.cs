@@ -3,8 +3,8 @@ using JaltaVan;
 using Player;
 using Xunit;
 
-/// <summary>The own-code mends: each test fails with its mend reverted.</summary>
-public class MendTests : VillageTest
+/// <summary>Progression markers and the rules that wait on them: belief, storage, destructible spots and triggers.</summary>
+public class ProgressionMarkerTests : VillageTest
 {
 	static DestructibleObject Rock(Vector3 position)
 	{
